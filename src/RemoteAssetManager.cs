@@ -74,7 +74,7 @@ public class RemoteAssetManager {
 	/// </summary>
 	/// <returns>The bundle URL.</returns>
 	/// <param name="bundle">Bundle.</param>
-	private static string GetBundleUrl(BundleDescription bundle) {
+	public static string GetBundleUrl(BundleDescription bundle) {
 		string platform = "Android/";
 		return bundle.GetURL(platform, PlatformConstants.GAME_VERSION + "/");
 	}

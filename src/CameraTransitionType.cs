@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CameraTransitionType : MonoBehaviour
+{
+	public string TransitionType;
+}

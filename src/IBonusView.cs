@@ -1,0 +1,4 @@
+public interface IBonusView
+{
+	void Reset();
+}

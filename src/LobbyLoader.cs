@@ -1,0 +1,40 @@
+using System.Collections;
+using Engine;
+using UnityEngine;
+
+// Loads a remote lobby background through the AssetBundleManager's RemoteAssetManager.
+public class LobbyLoader
+{
+	readonly RemoteLobby lobby;
+
+	public WWW Request { get; set; }
+	public GameObject LobbyBG { get; set; }
+
+	// The download is queued here and starts on the next frame.
+	public LobbyLoader(LobbyConfig config)
+	{
+		lobby = AssetBundleManager.Instance.RemoteAssets.LoadLobby(config);
+	}
+
+	public string GetAssetUrl()
+	{
+		return lobby.Url;
+	}
+
+	public bool IsCached()
+	{
+		return lobby.IsCached();
+	}
+
+	public IEnumerator Load()
+	{
+		bool done = false;
+		lobby.OnComplete = delegate { done = true; };
+		while (!done)
+		{
+			Request = lobby.WWW;
+			yield return null;
+		}
+		LobbyBG = lobby.LobbyPrefab;
+	}
+}

@@ -1,0 +1,8 @@
+public enum ModalMode
+{
+	Off,
+	Blocked,
+	Dialog,
+	UI,
+	Machine
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+public static class PlatformConstants
+{
+	public const string GAME_VERSION = "1.0";
+	public const string LINK_SCHEME = "rocketslots://";
+	public static string REMOTE_GAME_BASE;
+
+	public static readonly IPersistence[] Persistence = { new LocalPersistence() };
+	public static List<SaleConfig> Sales;
+	public static readonly PurchaseManager PurchaseManager = new PurchaseManager();
+
+	// No VIPConfig: the VIP features stay off.
+	static readonly object[] Configs = { new ParseConfig() };
+
+	// Read at first use, once the host has set the environment.
+	static PlatformConstants()
+	{
+		REMOTE_GAME_BASE = Environment.GetEnvironmentVariable("REMOTE_GAME_BASE");
+	}
+
+	public static T GetConfig<T>() where T : class
+	{
+		foreach (object config in Configs)
+		{
+			if (config is T)
+				return (T)config;
+		}
+		return null;
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Text;
+using Engine;
+using Holoville.HOTween;
+using UnityEngine;
+
+public class QuestDialog : DialogView
+{
+	public tk2dTextMesh Text;
+	public tk2dUIItem CloseButton;
+
+	public event Action OnClose;
+
+	public void Refresh()
+	{
+		Text.text = Describe(UserManager.Instance.User);
+	}
+
+	public void OpenInit()
+	{
+		Refresh();
+		transform.localScale = Vector3.zero;
+		HOTween.To(transform, 0.3f, new TweenParms().Prop("localScale", new Vector3(1, 1, 1)));
+	}
+
+	void Start()
+	{
+		CloseButton.OnClick += () => CloseThen(OnClose);
+	}
+
+	// Quests (and the achievements shown as quests) are the user's "Quest_<name>" resources.
+	public static string Describe(User user)
+	{
+		StringBuilder text = new StringBuilder();
+		foreach (Resource r in user.Resources.Values)
+		{
+			if (r.Name.StartsWith("Quest_"))
+				text.AppendLine(r.Name.Substring(6).Replace('_', ' ') + ": " + r.Count);
+		}
+		return text.Length > 0 ? text.ToString().TrimEnd() : "No quests in progress. Play to start new ones!";
+	}
+}

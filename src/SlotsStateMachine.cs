@@ -1,0 +1,85 @@
+using System.Collections;
+using System.Collections.Generic;
+using Engine;
+using UnityEngine;
+
+// Plays spins on a slot machine screen.
+public class SlotsStateMachine : ScreenStateMachine
+{
+	public const float SpinTime = 1f;
+	readonly SlotMachineView view;
+	bool spinning, waiting;
+
+	public SlotsStateMachine(SlotMachineView view)
+	{
+		this.view = view;
+	}
+
+	public bool Autospinning { get; set; }
+
+	public void Spin()
+	{
+		if (spinning)
+			return;
+		User user = UserManager.Instance.User;
+		UILogic ui = (UILogic)Object.FindObjectOfType(typeof(UILogic));
+		if (user.Credits < user.BetAmount)
+		{
+			if (GameStateMachine.Instance.Game != null)
+				GameStateMachine.Instance.Game.Autospinning = false;
+			Autospinning = false;
+			ui.DisplayOutOfCreditsDialog();
+			return;
+		}
+		view.StartCoroutine(Play(user, ui, user.BetAmount));
+	}
+
+	// a screen that is switched off ends its spin where it is
+	public void Stop()
+	{
+		spinning = waiting = false;
+	}
+
+	// the screen's win and level-up animations (and dialogs) are over
+	public void AnimationComplete()
+	{
+		waiting = false;
+	}
+
+	IEnumerator Play(User user, UILogic ui, double bet)
+	{
+		spinning = true;
+		user.Credits -= bet;
+		ui.UpdateCredits(user.Credits);
+		ui.UpdateWin(0);
+		view.RaiseClearAnimations();
+		int[] stops = view.Machine.Spin();
+		yield return new WaitForSeconds(SpinTime);
+
+		view.ShowStops(stops);
+		double win = view.Machine.Evaluate(stops, bet);
+		user.Credits += win;
+		Level level = user.Level;
+		user.Exp += bet * level.ExpSpinMultiplier;
+		user.CheckLevelUp(false);
+		ui.UpdateCredits(user.Credits);
+		ui.UpdateWin(win);
+		ui.UpdateExp(user.Exp);
+		if (win > 0)
+			view.ShowWin(win);
+		if (user.Level.LevelNum > level.LevelNum)
+		{
+			List<Bet> oldBets = view.Machine.GetBetsForLevel(level.LevelNum);
+			List<Bet> newBets = view.Machine.GetBetsForLevel(user.Level.LevelNum);
+			double newBet = newBets[newBets.Count - 1].BetAmount;
+			waiting = true;
+			ui.ShowLevelUpDialog(user.Level, newBets.Count > oldBets.Count, newBet);
+			while (waiting)
+				yield return null;
+		}
+		UserManager.Instance.Save();
+		spinning = false;
+		if (Autospinning)
+			Spin();
+	}
+}

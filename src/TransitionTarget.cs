@@ -1,0 +1,16 @@
+public enum TransitionTarget
+{
+	MainSlot,
+	FreeSpinSlot,
+	Bonus,
+	Progressive,
+	Double
+}
+
+public enum TransitionType
+{
+	Flip,
+	FlashWhite,
+	FlashWhiteFast,
+	FadeBlack
+}

@@ -1,0 +1,9 @@
+public enum TriggerPoint
+{
+	StartBonusEntrance,
+	StartBonusExit,
+	StartProgressiveEntrance,
+	StartProgressiveExit,
+	StartFreeSpinEntrance,
+	StartFreeSpinExit
+}
