@@ -4,22 +4,9 @@ using UnityEngine;
 public abstract class tk2dBaseSprite : MonoBehaviour
 {
 	public tk2dSpriteCollectionData Collection;
-	Vector3 _scale = Vector3.one;
-	Color _color = Color.white;
-
 	public string SpriteName { get; private set; }
-
-	public Vector3 scale
-	{
-		get { return _scale; }
-		set { _scale = value; }
-	}
-
-	public Color color
-	{
-		get { return _color; }
-		set { _color = value; }
-	}
+	public Vector3 scale { get; set; } = Vector3.one;
+	public Color color { get; set; } = Color.white;
 
 	// Keeps the name; false when the collection does not list it.
 	public bool SetSprite(string spriteName)

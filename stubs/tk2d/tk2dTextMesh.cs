@@ -3,31 +3,12 @@ using UnityEngine;
 
 public class tk2dTextMesh : MonoBehaviour
 {
-	Color _color = Color.white;
-	Color _color2 = Color.white;
-	Vector3 _scale = Vector3.one;
-
 	public string text { get; set; }
 	public tk2dFontData font { get; set; }
 	public bool useGradient { get; set; }
-
-	public Color color
-	{
-		get { return _color; }
-		set { _color = value; }
-	}
-
-	public Color color2
-	{
-		get { return _color2; }
-		set { _color2 = value; }
-	}
-
-	public Vector3 scale
-	{
-		get { return _scale; }
-		set { _scale = value; }
-	}
+	public Color color { get; set; } = Color.white;
+	public Color color2 { get; set; } = Color.white;
+	public Vector3 scale { get; set; } = Vector3.one;
 
 	public void Commit()
 	{
