@@ -196,8 +196,7 @@ namespace UnityEngine
 						if (c is Behaviour && c.awake && !c.started && ((Behaviour)c).on && go.activeInHierarchy && !c.destroyed)
 						{
 							c.started = any = true;
-							object r = Call(c, "Start", null);
-							if (r is IEnumerator) StartRoutine((MonoBehaviour)c, (IEnumerator)r, null);
+							Send(c, "Start", null);
 						}
 			}
 		}
@@ -220,20 +219,17 @@ namespace UnityEngine
 			return methods[key] = m;
 		}
 
-		static object Call(Component c, string name, object arg)
-		{
-			MethodInfo m = Method(c.GetType(), name, arg == null ? 0 : 1);
-			if (m == null && arg == null) m = Method(c.GetType(), name, 1);
-			if (m == null) return null;
-			try { return m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }); }
-			catch (TargetInvocationException e) { Exception(e.InnerException); }
-			return null;
-		}
-
+		// Calls a message by reflection (a one-argument method also takes none); a returned IEnumerator runs as a coroutine.
 		internal static bool Send(Component c, string name, object arg)
 		{
-			if (Method(c.GetType(), name, arg == null ? 0 : 1) == null && (arg != null || Method(c.GetType(), name, 1) == null)) return false;
-			Call(c, name, arg);
+			MethodInfo m = Method(c.GetType(), name, arg == null ? 0 : 1) ?? (arg == null ? Method(c.GetType(), name, 1) : null);
+			if (m == null) return false;
+			try
+			{
+				object r = m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg });
+				if (r is IEnumerator) StartRoutine((MonoBehaviour)c, (IEnumerator)r, null);
+			}
+			catch (TargetInvocationException e) { Exception(e.InnerException); }
 			return true;
 		}
 
