@@ -79,17 +79,28 @@ public class BootTests
 	{
 		using (var s = new Session())
 		{
-			string root = Session.Folder();
-			Directory.CreateDirectory(Path.Combine(root, "Content", "1.0"));
-			if (server != null) File.WriteAllText(Path.Combine(root, "Content", "1.0", "Config.txt"), server);
-			if (saved != null) File.WriteAllText(Path.Combine(s.Data, "Config.txt"), saved);
-			s.Server = "file://" + root;
+			s.ServeConfig(server);
+			if (saved != null)
+				File.WriteAllText(Path.Combine(s.Data, "Config.txt"), saved);
 
 			string experiments = s.Run("wait 10\n").Split('\n').First(l => l.Contains("[Stats] Experiments"));
 
 			Assert.Contains(used, experiments);
 			Assert.DoesNotContain(unused, experiments);
-			Directory.Delete(root, true);
+		}
+	}
+
+	// With Facebook login on, the lobby asks a player to log in on the second start, and no more after that.
+	[Fact]
+	public void FacebookPromptOnTheSecondStartOnly()
+	{
+		using (var s = new Session())
+		{
+			s.ServeConfig("{\"FileVersion\":3,\"Experiments\":[{\"Name\":\"FacebookLogin\",\"Type\":\"Int\",\"Value\":1}]}");
+
+			bool[] asked = new bool[3].Select(b => Session.Screen(s.Run("wait 10\nscreen\n")).Contains("    LoginButton [button]")).ToArray();
+
+			Assert.Equal(new[] { false, true, false }, asked);
 		}
 	}
 }

@@ -7,14 +7,23 @@ using System.Linq;
 public sealed class Session : IDisposable
 {
 	public readonly string Data = Folder();
-	// The content server's base URL; null keeps the example's own stand-in server.
-	public string Server;
+	// The content server's folder; null keeps the example's own stand-in server.
+	string server;
 
 	public static string Folder()
 	{
 		string path = Path.Combine(Path.GetTempPath(), "slot-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(path);
 		return path;
+	}
+
+	// A content server of its own that holds only this Config.txt (nothing for null).
+	public void ServeConfig(string json)
+	{
+		server = Folder();
+		Directory.CreateDirectory(Path.Combine(server, "Content", "1.0"));
+		if (json != null)
+			File.WriteAllText(Path.Combine(server, "Content", "1.0", "Config.txt"), json);
 	}
 
 	public static string AppFile(string name)
@@ -30,7 +39,7 @@ public sealed class Session : IDisposable
 			RedirectStandardOutput = true
 		};
 		start.Environment["GAME_DATA"] = Data;
-		start.Environment["REMOTE_GAME_BASE"] = Server ?? "";
+		start.Environment["REMOTE_GAME_BASE"] = server == null ? "" : "file://" + server;
 		using (Process p = Process.Start(start))
 		{
 			p.StandardInput.Write(commands);
@@ -50,5 +59,7 @@ public sealed class Session : IDisposable
 	public void Dispose()
 	{
 		Directory.Delete(Data, true);
+		if (server != null)
+			Directory.Delete(server, true);
 	}
 }

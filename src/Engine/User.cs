@@ -218,16 +218,19 @@ namespace Engine
 			return Resources.TryGetValue(name, out resource) ? resource : new Resource { Name = name, Count = 0 };
 		}
 
+		// Adds the resource's count to the user's (LobbyLogic counts its Facebook prompts this way).
 		public void UpdateResource(Resource resource)
 		{
-			Resources[resource.Name] = resource;
+			Resource own;
+			if (Resources.TryGetValue(resource.Name, out own))
+				own.Count += resource.Count;
+			else
+				Resources[resource.Name] = resource;
 		}
 
 		public void GrantWinPoints(double points)
 		{
-			Resource winPoints = GetResource("WinPoints");
-			winPoints.Count += points;
-			UpdateResource(winPoints);
+			UpdateResource(new Resource { Name = "WinPoints", Count = points });
 		}
 
 		public string Serialize()
