@@ -33,8 +33,9 @@ public static class Program
 				case "click":
 				case "press":
 				case "release":
-					tk2dUIItem item = Item(words);
-					if (item == null) output.WriteLine("no button " + string.Join(" ", words.Skip(1)));
+					string name = string.Join(" ", words.Skip(1));
+					tk2dUIItem item = Item(name);
+					if (item == null) output.WriteLine("no button " + name);
 					else if (words[0] == "click") item.Click();
 					else if (words[0] == "press") item.Press();
 					else item.Release();
@@ -62,13 +63,12 @@ public static class Program
 		if (!Host.QuitRequested) Host.Quit();
 	}
 
-	// "click NAME" takes the first active object of that name; "click NAME 2" the second.
-	static tk2dUIItem Item(string[] words)
+	// The first active button of that name.
+	static tk2dUIItem Item(string name)
 	{
-		int index = words.Length > 2 ? int.Parse(words[2]) : 1;
 		foreach (GameObject root in Host.Roots)
 			foreach (tk2dUIItem item in root.GetComponentsInChildren<tk2dUIItem>(false))
-				if (item.name == words[1] && --index == 0) return item;
+				if (item.name == name) return item;
 		return null;
 	}
 
