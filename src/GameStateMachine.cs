@@ -21,7 +21,9 @@ public class GameStateMachine
 	static GameStateMachine instance;
 	public static GameStateMachine Instance { get { if (instance == null) instance = new GameStateMachine(); return instance; } }
 
-	public GameLogic Game { get; set; }
+	GameLogic game;
+	// The machine's way back: GameLogic raises OnGotoLobby (Escape, the menu's Map) and leaves through LoadLobby.
+	public GameLogic Game { get { return game; } set { game = value; if (value != null) value.OnGotoLobby += delegate { value.LoadLobby(); }; } }
 	public LobbyLogic Lobby { get; set; }
 	public GameState CurrentState { get; set; }
 
