@@ -18,6 +18,8 @@ public static class Program
 		string data = Environment.GetEnvironmentVariable("GAME_DATA");
 		Application.persistentDataPath = string.IsNullOrEmpty(data) ? Path.Combine(Path.GetTempPath(), "slot-game") : data;
 		Directory.CreateDirectory(Application.persistentDataPath);
+		string seed = Environment.GetEnvironmentVariable("GAME_SEED");
+		if (!string.IsNullOrEmpty(seed)) UnityEngine.Random.InitState(int.Parse(seed));
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("REMOTE_GAME_BASE")))
 			Environment.SetEnvironmentVariable("REMOTE_GAME_BASE", "file://" + Path.Combine(AppContext.BaseDirectory, "server"));
 		Scenes.Register();

@@ -9,6 +9,8 @@ public sealed class Session : IDisposable
 	public readonly string Data = Folder();
 	// The content server's folder; null keeps the example's own stand-in server.
 	string server;
+	// Seeds UnityEngine.Random where a test must know the reels.
+	public string Seed = "";
 
 	public static string Folder()
 	{
@@ -39,6 +41,7 @@ public sealed class Session : IDisposable
 			RedirectStandardOutput = true
 		};
 		start.Environment["GAME_DATA"] = Data;
+		start.Environment["GAME_SEED"] = Seed;
 		start.Environment["REMOTE_GAME_BASE"] = server == null ? "" : "file://" + server;
 		using (Process p = Process.Start(start))
 		{
