@@ -123,6 +123,7 @@ public class GameLogic : MonoBehaviour {
         this.UI = (UILogic)FindObjectOfType(typeof(UILogic));
         this.UI.HelpDialog = this.HelpDialog;
         this.HelpDialog.OnPlayClicked += new Action(this.UIHelpClosed);
+        this.HelpDialog.BuildDialog(this.CurrentSlotMachine.Config, this.ArtSet);
         tk2dUIManager.Instance.UICamera = this.UI.Camera;
         this.UI.Camera.gameObject.SetActive(true);
 
