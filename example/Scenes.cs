@@ -110,7 +110,7 @@ public static class Scenes
 		ui.BetSubtractButton.OnClick += ui.UISubBet;
 		menu.OnClick += ui.UIMenu;
 		quests.OnClick += ui.UIQuests;
-		ui.SlotUI = new[] { spin.gameObject, menu.gameObject, quests.gameObject, ui.BetAddButton.gameObject, ui.BetSubtractButton.gameObject };
+		ui.SlotUI = new[] { spin.gameObject, menu.gameObject, quests.gameObject };
 		Hide(ui.ModalBG.transform, ui.TransitionDialog.transform, ui.FreeSpinSummaryDialog.transform, ui.BigWin, ui.BetReminderDialog.transform,
 			ui.HelpDialog, ui.RateAppFlow, ui.GreenProgressiveToaster.transform, ui.RedProgressiveToaster.transform, ui.FreeSpinButtonText, ui.AutoSpinTextObject.transform);
 
