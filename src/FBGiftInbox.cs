@@ -52,7 +52,7 @@ public class FBGiftInbox : MonoBehaviour
 	{
 		FBRequest request = requests[0];
 		requests.RemoveAt(0);
-		FacebookManager.Instance.Requests.Remove(request);
+		FacebookManager.Instance.DeleteRequest(request);
 		UserManager.Instance.User.Credits += GiftCredits;
 		UserManager.Instance.Save();
 		Refresh();

@@ -1,6 +1,10 @@
-// Stand-in for the Facebook graph API: no app requests and no friends unless a test adds them.
+// Stand-in for the Facebook graph API: the app requests and friends of the logged-in user, kept in
+// persistentDataPath/Facebook/Graph.json ({"Requests":[{"Id","FromId"}],"Friends":[{"Id","Name"}]}); none without it.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
 
 public class FBRequest
 {
@@ -19,16 +23,39 @@ public class FacebookManager
 	static FacebookManager instance;
 	public static FacebookManager Instance { get { if (instance == null) instance = new FacebookManager(); return instance; } }
 
-	public readonly List<FBRequest> Requests = new List<FBRequest>();
-	public readonly List<FBFriend> Friends = new List<FBFriend>();
+	public List<FBRequest> Requests = new List<FBRequest>();
+	public List<FBFriend> Friends = new List<FBFriend>();
+
+	static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
+	static string GraphFile { get { return Application.persistentDataPath + "/Facebook/Graph.json"; } }
 
 	public void GetRequests(Action<List<FBRequest>> callback, bool refresh)
 	{
+		Load();
 		callback(new List<FBRequest>(Requests));
 	}
 
 	public void GetFriends(Action<List<FBFriend>> callback)
 	{
+		Load();
 		callback(new List<FBFriend>(Friends));
+	}
+
+	// An accepted request leaves the graph.
+	public void DeleteRequest(FBRequest request)
+	{
+		Load();
+		Requests.RemoveAll(r => r.Id == request.Id);
+		File.WriteAllText(GraphFile, JsonSerializer.Serialize(this, Options));
+	}
+
+	void Load()
+	{
+		if (File.Exists(GraphFile))
+		{
+			FacebookManager graph = JsonSerializer.Deserialize<FacebookManager>(File.ReadAllText(GraphFile), Options);
+			Requests = graph.Requests;
+			Friends = graph.Friends;
+		}
 	}
 }
