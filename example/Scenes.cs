@@ -140,6 +140,7 @@ public static class Scenes
 		lobby.MuteOnSprite.transform.SetParent(lobby.MuteButton.transform, false);
 		lobby.MuteOffSprite.transform.SetParent(lobby.MuteButton.transform, false);
 		lobby.SaleTimer.transform.SetParent(lobby.SaleButton.transform, false);
+		lobby.CrossPromoSprite.gameObject.AddComponent<tk2dSprite>();
 		Hide(lobby.CrossPromoSprite, lobby.WatchButton, lobby.ModalBG.transform, lobby.MFSDialog, lobby.GiftInbox, lobby.LoginDialog, lobby.ModNotif);
 		Hide(lobby.MapCardPrefab.DownloadBar);
 	}

@@ -11,7 +11,7 @@ public class CrossPromotion
 	public string Placement { get; set; }
 }
 
-// The server's CrossPromo.txt: a JSON list of {"ID", "ImageURL", "LinkURL", "Placement"}.
+// The server's CrossPromo.txt: a JSON list of {"ID", "ImageURL", "LinkURL", "Placement"}; an ImageURL may name a file of the server.
 public class CrossPromoConfig
 {
 	public bool Loaded { get; set; }
@@ -19,7 +19,7 @@ public class CrossPromoConfig
 
 	public IEnumerator LoadFromWeb()
 	{
-		using (WWW www = new WWW(PlatformConstants.REMOTE_GAME_BASE + "/Content/" + PlatformConstants.GAME_VERSION + "/CrossPromo.txt"))
+		using (WWW www = new WWW(PlatformConstants.ContentUrl("CrossPromo.txt")))
 		{
 			yield return www;
 			List<object> list = string.IsNullOrEmpty(www.error) ? Json.Deserialize(www.text) as List<object> : null;
@@ -32,7 +32,7 @@ public class CrossPromoConfig
 				CrossPromotions.Add(new CrossPromotion
 				{
 					ID = d["ID"] as string,
-					ImageURL = d["ImageURL"] as string,
+					ImageURL = PlatformConstants.ContentUrl(d["ImageURL"] as string),
 					LinkURL = d["LinkURL"] as string,
 					Placement = d["Placement"] as string
 				});

@@ -20,6 +20,12 @@ public static class PlatformConstants
 		REMOTE_GAME_BASE = Environment.GetEnvironmentVariable("REMOTE_GAME_BASE");
 	}
 
+	// A file of the content server; a full URL stays as it is.
+	public static string ContentUrl(string path)
+	{
+		return path.Contains("://") ? path : REMOTE_GAME_BASE + "/Content/" + GAME_VERSION + "/" + path;
+	}
+
 	public static T GetConfig<T>() where T : class
 	{
 		foreach (object config in Configs)

@@ -18,7 +18,7 @@ namespace Engine.MultiPromo
 		public List<MultiPromoEntry> Entries { get; set; }
 	}
 
-	// The server's MultiPromo.txt: a JSON list of {"Start", "End", "Entries": [{"ImageURL"}]}; dates as "yyyy-MM-dd".
+	// The server's MultiPromo.txt: a JSON list of {"Start", "End", "Entries": [{"ImageURL"}]}; dates as "yyyy-MM-dd"; an ImageURL may name a file of the server.
 	public class MultiPromoConfig
 	{
 		static MultiPromoConfig instance;
@@ -34,7 +34,7 @@ namespace Engine.MultiPromo
 		// Loaded when a promo of the file runs today.
 		public IEnumerator LoadFromWeb()
 		{
-			using (WWW www = new WWW(PlatformConstants.REMOTE_GAME_BASE + "/Content/" + PlatformConstants.GAME_VERSION + "/MultiPromo.txt"))
+			using (WWW www = new WWW(PlatformConstants.ContentUrl("MultiPromo.txt")))
 			{
 				yield return www;
 				List<object> list = string.IsNullOrEmpty(www.error) ? Json.Deserialize(www.text) as List<object> : null;
@@ -45,7 +45,7 @@ namespace Engine.MultiPromo
 					Dictionary<string, object> d = (Dictionary<string, object>)o;
 					MultiPromo promo = new MultiPromo { Start = ParseDate(d["Start"]), End = ParseDate(d["End"]), Entries = new List<MultiPromoEntry>() };
 					foreach (object e in (List<object>)d["Entries"])
-						promo.Entries.Add(new MultiPromoEntry { ImageURL = ((Dictionary<string, object>)e)["ImageURL"] as string });
+						promo.Entries.Add(new MultiPromoEntry { ImageURL = PlatformConstants.ContentUrl(((Dictionary<string, object>)e)["ImageURL"] as string) });
 					if (promo.Start <= DateTime.Now && DateTime.Now < promo.End && ValidMultiPromo == null)
 						ValidMultiPromo = promo;
 				}
