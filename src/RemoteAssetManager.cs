@@ -84,7 +84,7 @@ public class RemoteAssetManager {
 	/// </summary>
 	private void ProcessQueue() {
 		// Simple limit to number of concurrent requests
-		while(OutgoingQueue.Count > 0 && InFlight.Count <= RemoteAssetManager.ConcurrentRequests) {
+		while(OutgoingQueue.Count > 0 && InFlight.Count < RemoteAssetManager.ConcurrentRequests) {
 			RemoteAsset asset = OutgoingQueue.Dequeue();
 			InFlight.Add(asset);
 			UnityRunner.Instance.StartCoroutine(LoadAsset(asset));
