@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
+// Drives the Unity stand-in in this process too: one such class at a time.
+[Collection("Unity world")]
 public class FacebookPromoTests
 {
 	const string Login = "wait 10\nclick FacebookButton\nwait 1\nclick LoginButton\nwait 8\n";

@@ -5,6 +5,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+// Drives the Unity stand-in in this process too: one such class at a time.
+[Collection("Unity world")]
 public class MachineTests
 {
 	// The screen lines between the last `from` before `to` and `to` (null: the end).
