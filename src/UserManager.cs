@@ -136,6 +136,7 @@ public class UserManager
 	public double SetBet(double bet)
 	{
 		User.BetAmount = bet;
+		Save();
 		return bet;
 	}
 
