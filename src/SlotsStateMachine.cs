@@ -7,6 +7,8 @@ using UnityEngine;
 public class SlotsStateMachine : ScreenStateMachine
 {
 	public const float SpinTime = 1f;
+	// after a spin the button stays locked this long, so that a late tap does not start the next one
+	public const float LockTime = 0.5f;
 	readonly SlotMachineView view;
 	bool spinning, waiting;
 
@@ -49,12 +51,13 @@ public class SlotsStateMachine : ScreenStateMachine
 	IEnumerator Play(User user, UILogic ui, double bet)
 	{
 		spinning = true;
+		GameLogic game = GameStateMachine.Instance.Game;
 		user.Credits -= bet;
 		ui.UpdateCredits(user.Credits);
 		ui.UpdateWin(0);
 		view.RaiseClearAnimations();
 		int[] stops = view.Machine.Spin();
-		yield return new WaitForSeconds(SpinTime);
+		yield return new WaitForSeconds(SpinTime * game.SpinSpeedModifier);
 
 		view.ShowStops(stops);
 		double win = view.Machine.Evaluate(stops, bet);
@@ -67,6 +70,7 @@ public class SlotsStateMachine : ScreenStateMachine
 		ui.UpdateExp(user.Exp);
 		if (win > 0)
 			view.ShowWin(win);
+		UserManager.Instance.Save();
 		if (user.Level.LevelNum > level.LevelNum)
 		{
 			List<Bet> oldBets = view.Machine.GetBetsForLevel(level.LevelNum);
@@ -77,9 +81,14 @@ public class SlotsStateMachine : ScreenStateMachine
 			while (waiting)
 				yield return null;
 		}
-		UserManager.Instance.Save();
 		spinning = false;
+		game.LockSpinButton(LockTime);
 		if (Autospinning)
-			Spin();
+		{
+			// with a dialog open GameLogic stops the auto-spin
+			game.WaitForBlockingDialog();
+			if (Autospinning)
+				Spin();
+		}
 	}
 }
