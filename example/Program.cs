@@ -42,6 +42,10 @@ public static class Program
 					else if (words[0] == "press") item.Press();
 					else item.Release();
 					break;
+				case "pause":
+				case "resume":
+					Host.Pause(words[0] == "pause");
+					break;
 				case "key":
 					Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
 					break;

@@ -76,6 +76,9 @@ namespace UnityEngine
 			if (pendingScene != null) LoadScene();
 		}
 
+		// The app goes to the background (true) and comes back (false).
+		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
+
 		public static void Quit()
 		{
 			Broadcast("OnApplicationQuit");
@@ -201,11 +204,11 @@ namespace UnityEngine
 			}
 		}
 
-		static void Broadcast(string message)
+		static void Broadcast(string message, object arg = null)
 		{
 			foreach (GameObject go in live.ToArray())
 				foreach (Component c in go.components.ToArray())
-					if (c is Behaviour && c.started && ((Behaviour)c).on && go.activeInHierarchy && !c.destroyed) Send(c, message, null);
+					if (c is Behaviour && c.started && ((Behaviour)c).on && go.activeInHierarchy && !c.destroyed) Send(c, message, arg);
 		}
 
 		internal static MethodInfo Method(Type t, string name, int args)
