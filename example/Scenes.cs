@@ -100,6 +100,8 @@ public static class Scenes
 			if (part != ui.Camera.transform && part != ui.DialogLayer.transform && part != ui.ModalBG.transform && part != ui.FlipCamera.transform)
 				part.SetParent(ui.Camera.transform, false);
 		Child<tk2dTextMesh>(ui.FreeSpinSummaryDialog.transform, "SummaryText");
+		ui.BetReminderAmount.transform.SetParent(ui.BetReminderDialog.transform, false);
+		ui.SpinButtonArt.SetSprite("ui_button_no_chrome_green");
 		Child<tk2dUIItem>(ui.AchievementUI.transform, "HelpTrigger");
 		tk2dUIItem spin = Child<tk2dUIItem>(ui.Camera, "SpinButton");
 		tk2dUIItem menu = Child<tk2dUIItem>(ui.Camera, "MenuButton");
