@@ -7,6 +7,8 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
+// Drives the Unity stand-in in this process too: one such class at a time.
+[Collection("Unity world")]
 public class SpinTests
 {
 	const string Mayan = "wait 10\nclick PlayMayan\nwait 3\n";
