@@ -61,6 +61,7 @@ public class MenuDialog : DialogView
 		Engine.User user = UserManager.Instance.User;
 		user.MuteMusic = !user.MuteMusic;
 		user.MuteSound = user.MuteMusic;
+		UserManager.Instance.Save();
 		Refresh();
 		if (OnSoundSettingsChanged != null)
 			OnSoundSettingsChanged();
@@ -70,6 +71,7 @@ public class MenuDialog : DialogView
 	{
 		Engine.User user = UserManager.Instance.User;
 		user.TournamentsDisabled = !user.TournamentsDisabled;
+		UserManager.Instance.Save();
 		Refresh();
 		if (OnTournamentSettingsChanged != null)
 			OnTournamentSettingsChanged();
