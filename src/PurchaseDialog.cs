@@ -37,6 +37,12 @@ public class PurchaseDialog : DialogView
 				Text.text = "The purchase was not completed. You have not been charged.";
 				return;
 			}
+			// the credits, and a VIP point a dollar
+			PurchasePackage package = PlatformConstants.PurchaseManager.Packages.Find(p => p.Id == id);
+			Engine.User user = UserManager.Instance.User;
+			user.Credits += package.Credits;
+			user.UpdateResource(new Engine.Resource { Name = "VIPPoints", Count = Math.Round(package.Price) });
+			UserManager.Instance.Save(true);
 			Text.text = "Thank you! Your credits have been added.";
 			if (OnPurchaseComplete != null)
 				OnPurchaseComplete(this, EventArgs.Empty);

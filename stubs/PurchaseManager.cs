@@ -15,16 +15,9 @@ public class PurchaseManager
 		Packages.Add(new PurchasePackage { Id = "credits_large", Credits = 150000, Price = 19.99 });
 	}
 
-	// A paid purchase grants the package's credits and saves the user.
+	// Answers whether the package was paid for; the game grants what was bought.
 	public void Purchase(string packageId, Action<bool> callback)
 	{
-		PurchasePackage package = Packages.Find(p => p.Id == packageId);
-		bool paid = AnswerPaid && package != null;
-		if (paid)
-		{
-			UserManager.Instance.User.Credits += package.Credits;
-			UserManager.Instance.Save(true);
-		}
-		callback(paid);
+		callback(AnswerPaid && Packages.Exists(p => p.Id == packageId));
 	}
 }
