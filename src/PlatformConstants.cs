@@ -11,8 +11,7 @@ public static class PlatformConstants
 	public static List<SaleConfig> Sales;
 	public static readonly PurchaseManager PurchaseManager = new PurchaseManager();
 
-	// No VIPConfig: the VIP features stay off.
-	static readonly object[] Configs = { new ParseConfig() };
+	static readonly ParseConfig ParseConfig = new ParseConfig();
 
 	// Read at first use, once the host has set the environment.
 	static PlatformConstants()
@@ -20,9 +19,10 @@ public static class PlatformConstants
 		REMOTE_GAME_BASE = Environment.GetEnvironmentVariable("REMOTE_GAME_BASE");
 	}
 
+	// The VIP features are on when the game data has VIP tiers.
 	public static T GetConfig<T>() where T : class
 	{
-		foreach (object config in Configs)
+		foreach (object config in new object[] { ParseConfig, Engine.GameConfig.Instance.VIP })
 		{
 			if (config is T)
 				return (T)config;

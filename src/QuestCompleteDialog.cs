@@ -1,4 +1,5 @@
 using System;
+using Engine;
 
 public class QuestCompleteDialog : DialogView
 {
@@ -8,15 +9,22 @@ public class QuestCompleteDialog : DialogView
 	public event Action OnClose;
 	public event Action OnReward;
 
-	public void Init(Engine.Achievement achievement)
+	private Achievement quest;
+
+	public void Init(Achievement achievement)
 	{
-		Text.text = "Quest complete! Collect your reward.";
+		quest = achievement;
+		Text.text = "Quest complete: " + quest.Name.Replace('_', ' ') + "!\nReward: " + Util.CreditFormat(quest.Credits) + " credits, " + quest.Exp + " exp";
 	}
 
 	void Start()
 	{
 		CollectButton.OnClick += () =>
 		{
+			User user = UserManager.Instance.User;
+			user.Credits += quest.Credits;
+			user.Exp += quest.Exp;
+			UserManager.Instance.Save(true);
 			if (OnReward != null)
 				OnReward();
 			CloseThen(OnClose);

@@ -28,15 +28,12 @@ public class QuestDialog : DialogView
 		CloseButton.OnClick += () => CloseThen(OnClose);
 	}
 
-	// Quests (and the achievements shown as quests) are the user's "Quest_<name>" resources.
+	// Each quest of the game data with the user's progress toward its goal.
 	public static string Describe(User user)
 	{
 		StringBuilder text = new StringBuilder();
-		foreach (Resource r in user.Resources.Values)
-		{
-			if (r.Name.StartsWith("Quest_"))
-				text.AppendLine(r.Name.Substring(6).Replace('_', ' ') + ": " + r.Count);
-		}
+		foreach (Achievement quest in GameConfig.Instance.Quests)
+			text.AppendLine(quest.Name.Replace('_', ' ') + ": " + user.GetResource("Quest_" + quest.Name).Count + "/" + quest.Goal);
 		return text.Length > 0 ? text.ToString().TrimEnd() : "No quests in progress. Play to start new ones!";
 	}
 }

@@ -131,6 +131,7 @@ public class UILogic : MonoBehaviour {
 		RateAppFlow.OnCreditUpdate += RateAppFlow_OnCreditUpdate;
 
 		QuestCompletionDialogQueue = new List<Achievement>();
+		UserManager.Instance.QuestComplete += Instance_QuestComplete;
 
 		DoubleOrNothingButton.OnClick += DoubleOrNothingButton_OnClick;
 		SaleHUDButton.OnClick += SaleHUDButton_OnClick;

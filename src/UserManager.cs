@@ -16,6 +16,7 @@ public class UserManager
 	public bool CrossPromosLoaded { get; set; }
 	public List<CrossPromotion> CrossPromos { get; set; }
 	public event Action OnFBInitialized;
+	public event Action<Achievement> QuestComplete;
 	public readonly Dictionary<string, int> ExperimentOverrides = new Dictionary<string, int>();
 
 	readonly List<IPersistence> persistences = new List<IPersistence>(PlatformConstants.Persistence);
@@ -99,16 +100,19 @@ public class UserManager
 			User.Level = GameConfig.Instance.GetLevelForExp(User.Exp);
 	}
 
-	// Quests (and achievements, shown as quests) are user resources "Quest_<name>"; one with a count is complete:
-	// it is reported and taken away so that it can start again.
+	// Quests (and achievements, shown as quests) count in user resources "Quest_<name>"; a quest whose count reached
+	// its goal is reported and its count taken away, so that it can start again.
 	public void CheckForCompleteQuests()
 	{
-		foreach (string key in new List<string>(User.Resources.Keys))
+		foreach (Achievement quest in GameConfig.Instance.Quests)
 		{
-			if (key.StartsWith(QUEST) && User.Resources[key].Count > 0)
+			if (User.GetResource(QUEST + quest.Name).Count >= quest.Goal)
 			{
-				User.Resources.Remove(key);
-				StatsManager.Instance.LogEvent("QuestComplete", new Dictionary<string, object> { { "quest", key.Substring(QUEST.Length) } });
+				User.Resources.Remove(QUEST + quest.Name);
+				Save();
+				StatsManager.Instance.LogEvent("QuestComplete", new Dictionary<string, object> { { "quest", quest.Name } });
+				if (QuestComplete != null)
+					QuestComplete(quest);
 			}
 		}
 	}

@@ -19,7 +19,7 @@ public class VIPPurchaseDialog : PurchaseDialog
 		for (int i = 0; i < config.Tiers.Count; i++)
 		{
 			if (showAllTiers || i == vipTier)
-				text += (i == vipTier ? "Your tier: " : "Tier ") + i + ": +" + (config.Tiers[i].DailyBonusPercent * 100).ToString("0", CultureInfo.InvariantCulture) + "% daily bonus\n";
+				text += "Tier " + i + (i == vipTier ? " (yours)" : "") + ": +" + (config.Tiers[i].DailyBonusPercent * 100).ToString("0", CultureInfo.InvariantCulture) + "% daily bonus\n";
 		}
 		TierText.text = text.TrimEnd();
 	}

@@ -1,8 +1,12 @@
 namespace Engine
 {
-	// A quest's progress, handed to the quest-complete dialog.
+	// A quest from Game.bytes: done when the user's "Quest_<Name>" count reaches Goal; it pays Credits and Exp.
 	public class Achievement
 	{
+		public string Name { get; set; }
+		public double Goal { get; set; }
+		public double Credits { get; set; }
+		public double Exp { get; set; }
 	}
 }
 

@@ -25,6 +25,9 @@ namespace Engine
 		public List<Level> Levels { get; set; }
 		public List<SlotConfig> Machines { get; set; }
 		public List<VIPPointsEntry> VIPPoints { get; set; }
+		// null when the data has no VIP tiers: VIP is not sold
+		public VIPConfig VIP { get; set; }
+		public List<Achievement> Quests { get; set; }
 		public List<TournamentConfig> TournamentConfigs { get; set; }
 		public List<ProgressiveJackpotConfig> ProgressiveJackpotConfigs { get; set; }
 		public Variants LevelVariants { get; set; }
@@ -70,6 +73,13 @@ namespace Engine
 			VIPPoints = new List<VIPPointsEntry>();
 			foreach (KeyValuePair<string, object> v in JsonUtil.Obj(d, "VIPPoints"))
 				VIPPoints.Add(new VIPPointsEntry { Level = int.Parse(v.Key), Points = Convert.ToInt32(v.Value) });
+			List<VIPTier> tiers = new List<VIPTier>();
+			foreach (Dictionary<string, object> t in JsonUtil.Objs(d, "VIPTiers"))
+				tiers.Add(new VIPTier { MinPoints = JsonUtil.Int(t, "MinPoints"), DailyBonusPercent = JsonUtil.Num(t, "DailyBonusPercent") });
+			VIP = tiers.Count > 0 ? new VIPConfig { Tiers = tiers } : null;
+			Quests = new List<Achievement>();
+			foreach (Dictionary<string, object> q in JsonUtil.Objs(d, "Quests"))
+				Quests.Add(new Achievement { Name = JsonUtil.Str(q, "Name"), Goal = JsonUtil.Num(q, "Goal"), Credits = JsonUtil.Num(q, "Credits"), Exp = JsonUtil.Num(q, "Exp") });
 			strings = JsonUtil.Obj(d, "Strings");
 
 			Dictionary<string, object> variants = JsonUtil.Obj(d, "Variants");
