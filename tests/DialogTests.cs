@@ -1,0 +1,185 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Engine;
+using Xunit;
+
+public class DialogTests
+{
+	// The lobby's menu flips sound and tournaments (saved), Support mails the user id; a machine's menu has Map back to the lobby.
+	[Fact]
+	public void MenuFromLobbyAndMachine()
+	{
+		using (var s = new Session())
+		{
+			string output = s.Run("wait 10\nclick MenuButton\nclick SoundButton\nclick TournamentButton\nscreen\nclick SupportButton\nwait 1\nclick OKButton\n"
+				+ "wait 1\nclick PlayMayan\nwait 3\nclick PlayButton\nwait 1\nclick MenuButton\nwait 1\nscreen\nclick MapButton\nwait 5\nscreen\n");
+			string[] screen = Session.Screen(output);
+			string id = output.Split('\n').First(l => l.StartsWith("log: User Loaded - ")).Substring(19).Trim();
+
+			Assert.Contains("        SoundText: \"Sound: Off\"", screen);
+			Assert.Contains("        TournamentText: \"Tournaments: Off\"", screen);
+			Assert.Single(screen, l => l == "        MapButton [button]");
+			Assert.Contains(screen, l => l.StartsWith("open: mailto:") && l.Contains(id));
+			Assert.Equal(2, output.Split('\n').Count(l => l == "log: Lobby Loaded"));
+			Assert.Contains("\"MuteMusic\":true,", UserFile(s));
+			Assert.Contains("\"TournamentsDisabled\":true,", UserFile(s));
+		}
+	}
+
+	// The lobby's purchase button lists the store's packs (in the VIP dialog when the data has VIP tiers); the billing
+	// stand-in answers unpaid: the dialog says so and grants nothing; Close takes it away.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void UnpaidPurchaseGrantsNothing(bool vip)
+	{
+		using (var s = new Session())
+		{
+			if (!vip)
+				Write(s, "Game.bytes", Game("\"VIPTiers\"", "\"Unused\""));
+
+			string[] screen = Session.Screen(s.Run("wait 10\nclick PurchaseButton\nwait 1\nclick BuyButton0\nscreen\nclick CloseButton\nwait 1\nscreen\n"));
+
+			Assert.Single(screen, l => l.EndsWith("BuyText0: \"10,000 credits for $1.99\""));
+			Assert.Single(screen, l => l.EndsWith("Text: \"The purchase was not completed. You have not been charged.\""));
+			Assert.Equal(vip, screen.Contains("  TierText: \"Tier 0 (yours): +0% daily bonus\""));
+			Assert.Equal(2, screen.Count(l => l == "  CreditsText: \"25,000\""));
+			Assert.Contains("\"Credits\":25000,", UserFile(s));
+		}
+	}
+
+	// 10 VIP points make tier 1: the lobby's card shows it, the lounge button is offered, the collected bonus gains 10%.
+	[Fact]
+	public void VIPTierCardAndBonusShare()
+	{
+		using (var s = new Session())
+		{
+			Write(s, "User.json", "{\"Credits\":25000,\"Resources\":{\"VIPPoints\":10}}");
+
+			string[] screen = Session.Screen(s.Run("wait 10\nscreen\nclick CollectButton\nwait 2\n"));
+
+			Assert.Contains("    TierText: \"VIP Tier 1\"", screen);
+			Assert.Contains("  VIPLoungeButton [button]", screen);
+			Assert.Contains("\"Credits\":26100,", UserFile(s));
+		}
+	}
+
+	[Theory]
+	[InlineData(9, 0)]
+	[InlineData(10, 1)]
+	[InlineData(49, 1)]
+	[InlineData(50, 2)]
+	public void VIPTierIsTheHighestReached(int points, int tier)
+	{
+		var tiers = new List<VIPTier> { new VIPTier { MinPoints = 0 }, new VIPTier { MinPoints = 10 }, new VIPTier { MinPoints = 50 } };
+		var user = new User { Resources = new Dictionary<string, Resource>() };
+		user.UpdateResource(new Resource { Name = "VIPPoints", Count = points });
+
+		Assert.Equal(tier, user.CalculateVIPTier(tiers));
+	}
+
+	// The collected daily bonus completes its quest, shown on entering a machine; Collect pays it; the quest starts again.
+	[Fact]
+	public void DailyBonusQuestCompletes()
+	{
+		using (var s = new Session())
+		{
+			string[] screen = Session.Screen(s.Run("wait 10\nclick CollectButton\nwait 2\nclick PlayMayan\nwait 3\nscreen\nclick CollectButton\nwait 1\n"
+				+ "click PlayButton\nwait 1\nclick QuestsButton\nwait 1\nscreen\n"));
+
+			Assert.Contains("        Text: \"Quest complete: Daily Bonus Collected!\\nReward: 500 credits, 100 exp\"", screen);
+			Assert.Contains("        Text: \"Daily Bonus Collected: 0/1\"", screen);
+			Assert.Contains("\"Credits\":26500,\"Exp\":100,", UserFile(s));
+		}
+	}
+
+	[Fact]
+	public void TwoCompletedQuestsShowInTurn()
+	{
+		using (var s = new Session())
+		{
+			Write(s, "Game.bytes", Game("\"Quests\":[", "\"Quests\":[{\"Name\":\"Big_Spender\",\"Goal\":3,\"Credits\":200,\"Exp\":0},"));
+			Write(s, "User.json", "{\"Credits\":25000,\"Resources\":{\"Quest_Big_Spender\":3,\"Quest_Daily_Bonus_Collected\":1}}");
+
+			string[] screen = Session.Screen(s.Run("wait 10\nscreen\nclick CollectButton\nwait 1\nscreen\nclick CollectButton\nwait 1\nscreen\n"));
+
+			string[] shown = screen.Where(l => l.Contains("Quest complete: ")).ToArray();
+			Assert.Equal(2, shown.Length);
+			Assert.Contains("Big Spender", shown[0]);
+			Assert.Contains("Daily Bonus Collected", shown[1]);
+			Assert.Contains("\"Credits\":25700,", UserFile(s));
+		}
+	}
+
+	// Without a content server two downloads fail: the second notice is queued until the first one's OK closes it.
+	[Fact]
+	public void NetworkIssuesNoticesShowInTurn()
+	{
+		using (var s = new Session())
+		{
+			s.ServeConfig(null);
+
+			string[] screen = Session.Screen(s.Run("wait 10\nscreen\nclick OKButton\nwait 1\nscreen\nclick OKButton\nwait 1\nscreen\n"));
+
+			Assert.Equal(2, screen.Count(l => l == "        Text: \"We could not download the game data. Please check your connection and try again.\""));
+		}
+	}
+
+	// A jackpot won elsewhere is toasted for its 3 seconds, then hidden.
+	[Fact]
+	public void JackpotToasterHidesAfterItsDuration()
+	{
+		using (var s = new Session())
+		{
+			Write(s, "Game.bytes", Game("\"Max\":20000", "\"Max\":11000"));
+
+			string[] screen = Session.Screen(s.Run("wait 12\nscreen\nwait 4\nscreen\n"));
+
+			Assert.Single(screen, l => l.EndsWith(" just won the Mini Jackpot: 11,000!\""));
+		}
+	}
+
+	// The level-up's VIP toaster ignores the duration: it stays until the dialog's OK dismisses it.
+	[Fact]
+	public void VIPToasterStaysUntilDismissed()
+	{
+		using (var s = new Session())
+		{
+			s.Seed = "5";
+			Write(s, "User.json", "{\"Credits\":25000,\"Exp\":499}");
+
+			string[] screen = Session.Screen(s.Run("wait 10\nclick PlayMayan\nwait 3\nclick PlayButton\nwait 1\nclick SpinButton\nwait 15\nscreen\nclick OKButton\nwait 2\nscreen\n"));
+
+			Assert.Single(screen, l => l == "  Text: \"VIP Tier 0\"");
+		}
+	}
+
+	// The ad stand-in never has an ad: after the collect, the lobby offers no watch button and redeems no credits.
+	[Fact]
+	public void NoAdNoWatchButton()
+	{
+		using (var s = new Session())
+		{
+			string[] screen = Session.Screen(s.Run("wait 10\nclick CollectButton\nwait 10\nscreen\n"));
+
+			Assert.DoesNotContain(screen, l => l.Contains("WatchButton") || l.Contains("free credits"));
+		}
+	}
+
+	static void Write(Session s, string name, string text)
+	{
+		File.WriteAllText(Path.Combine(s.Data, name), text);
+	}
+
+	static string UserFile(Session s)
+	{
+		return File.ReadAllText(Path.Combine(s.Data, "User.json"));
+	}
+
+	// The app's Game.bytes, newer (so the saved copy wins) and changed.
+	static string Game(string from, string to)
+	{
+		return Session.AppFile("Game.bytes").Replace("\"FileVersion\":1", "\"FileVersion\":2").Replace(from, to);
+	}
+}
