@@ -49,6 +49,29 @@ public class DialogTests
 		}
 	}
 
+	// Made paid by the test's own answer from the billing stand-in, a purchase grants the pack's credits and a VIP point a dollar.
+	[Fact]
+	public void PaidPurchaseGrantsCreditsAndVIPPoints()
+	{
+		UnityEngine.Application.persistentDataPath = Session.Folder();
+		var user = new User();
+		user.EnsureSetup();
+		UserManager.Instance.User = user;
+		PlatformConstants.PurchaseManager.InitPackages();
+		PlatformConstants.PurchaseManager.AnswerPaid = true;
+		var dialog = UnityEngine.Host.Create<PurchaseDialog>("Purchase");
+		bool completed = false;
+		dialog.OnPurchaseComplete += (sender, e) => completed = true;
+
+		dialog.Purchase("credits_medium");
+		PlatformConstants.PurchaseManager.AnswerPaid = false;
+
+		Assert.True(completed);
+		Assert.Equal(10, user.GetResource("VIPPoints").Count);
+		Assert.Contains("\"Credits\":60000,", File.ReadAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "User.json")));
+		Directory.Delete(UnityEngine.Application.persistentDataPath, true);
+	}
+
 	// 10 VIP points make tier 1: the lobby's card shows it, the lounge button is offered, the collected bonus gains 10%.
 	[Fact]
 	public void VIPTierCardAndBonusShare()
