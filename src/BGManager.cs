@@ -1,6 +1,56 @@
 using UnityEngine;
 
-// Machine background: GameLogic sends it messages (screen types, transitions, effects) that it may ignore.
+// Machine background: GameLogic sends it messages. It plays the effect of a trigger point, shows a feature's transition
+// dialog until a transition hides it, and ducks its music; the other messages (screen types, sound settings) it ignores.
 public class BGManager : MonoBehaviour
 {
+	// effects are not drawn: the effect playing shows as the art named after its trigger point
+	public tk2dSprite Effect;
+	public AudioSource Music;
+	TransitionDialog shown;
+
+	void TriggerEffects(TriggerPoint trigger)
+	{
+		Effect.SetSprite(trigger.ToString());
+	}
+
+	void ShowBonusTransition(TransitionDialog dialog)
+	{
+		ShowTransition(dialog);
+	}
+
+	void ShowFreeSpinTransition(TransitionDialog dialog)
+	{
+		ShowTransition(dialog);
+	}
+
+	void ShowProgressiveTransition(TransitionDialog dialog)
+	{
+		ShowTransition(dialog);
+	}
+
+	void ShowTransition(TransitionDialog dialog)
+	{
+		shown = dialog;
+		dialog.gameObject.SetActive(true);
+	}
+
+	void HideTransition()
+	{
+		if (shown != null)
+			shown.gameObject.SetActive(false);
+		shown = null;
+	}
+
+	void DuckBGAudio(float time)
+	{
+		Music.volume = 0.25f;
+		CancelInvoke("RestoreMusic");
+		Invoke("RestoreMusic", time);
+	}
+
+	void RestoreMusic()
+	{
+		Music.volume = 1f;
+	}
 }

@@ -12,5 +12,7 @@ public enum TransitionType
 	Flip,
 	FlashWhite,
 	FlashWhiteFast,
-	FadeBlack
+	FadeBlack,
+	// switches at once
+	None
 }
