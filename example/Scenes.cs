@@ -61,13 +61,19 @@ public static class Scenes
 	{
 		GameLogic logic = Host.Prefab<GameLogic>(name + "Machine", g =>
 		{
-			g.MainSlot = Host.Create<SlotMachineView>("MainSlot", g.transform, v => v.MachineName = name);
-			g.FreeSpinSlot = Host.Create<SlotMachineView>("FreeSpinSlot", g.transform, v => { v.MachineName = name; v.AutoSpin = true; });
+			g.MainSlot = Host.Create<SlotMachineView>("MainSlot", g.transform, v => { v.MachineName = name; v.transform.localPosition = new Vector3(-150, 0, 0); });
+			g.FreeSpinSlot = Host.Create<SlotMachineView>("FreeSpinSlot", g.transform, v => { v.MachineName = name; v.AutoSpin = true; v.transform.localPosition = new Vector3(-150, 0, 0); });
 			g.Bonus = Host.Create<PickRandomBonusView>("Bonus", g.transform);
 			g.Progressive = Host.Create<PickRandomBonusView>("Progressive", g.transform);
 			g.Screens = new ScreenBehavior[] { g.MainSlot, g.FreeSpinSlot, g.Bonus, null, g.Progressive };
 		}, "UI", "HelpDialog", "DoubleOrNothing", "DoubleOrNothingPrefab", "ReelPrefab");
 		logic.FreeSpinSlot.gameObject.SetActive(false);
+		// the features' transition dialogs, which the background shows
+		foreach (TransitionDialog dialog in new TransitionDialog[] { Host.Prefab<TouchToBeginTransitionDialog>("TouchToBegin"), Host.Prefab<PickRewardTransitionDialog>("PickReward") })
+		{
+			dialog.transform.SetParent(logic.Background.transform, false);
+			dialog.gameObject.SetActive(false);
+		}
 		return logic.gameObject;
 	}
 
@@ -101,6 +107,11 @@ public static class Scenes
 				part.SetParent(ui.Camera.transform, false);
 		Child<tk2dTextMesh>(ui.FreeSpinSummaryDialog.transform, "SummaryText");
 		Child<tk2dUIItem>(ui.AchievementUI.transform, "HelpTrigger");
+		ui.BoardWinDisplay.gameObject.AddComponent<Renderer>();
+		ui.TransitionDialog.AddComponent<tk2dUIItem>().OnClick += ui.UITransitionConfirm;
+		ui.ModalPrefab = Child<tk2dSprite>(ui.Camera, "ModalPrefab").gameObject;
+		ui.MachineLevelPlayerXPUI.transform.SetParent(ui.MachineLevelUIHolder.transform, false);
+		ui.MachineLevelUI.transform.SetParent(ui.MachineLevelUIHolder.transform, false);
 		tk2dUIItem spin = Child<tk2dUIItem>(ui.Camera, "SpinButton");
 		tk2dUIItem menu = Child<tk2dUIItem>(ui.Camera, "MenuButton");
 		tk2dUIItem quests = Child<tk2dUIItem>(ui.Camera, "QuestsButton");
@@ -112,7 +123,8 @@ public static class Scenes
 		quests.OnClick += ui.UIQuests;
 		ui.SlotUI = new[] { spin.gameObject, menu.gameObject, quests.gameObject, ui.BetAddButton.gameObject, ui.BetSubtractButton.gameObject };
 		Hide(ui.ModalBG.transform, ui.TransitionDialog.transform, ui.FreeSpinSummaryDialog.transform, ui.BigWin, ui.BetReminderDialog.transform,
-			ui.HelpDialog, ui.RateAppFlow, ui.GreenProgressiveToaster.transform, ui.RedProgressiveToaster.transform, ui.FreeSpinButtonText, ui.AutoSpinTextObject.transform);
+			ui.HelpDialog, ui.RateAppFlow, ui.GreenProgressiveToaster.transform, ui.RedProgressiveToaster.transform, ui.FreeSpinButtonText, ui.AutoSpinTextObject.transform,
+			ui.WatchToEarnButton, ui.ModalPrefab.transform, ui.MachineLevelUIHolder.transform);
 
 		var persisted = Host.Create<PersistedLogicManager>("Persisted", null, p => p.UI = ui);
 		persisted.gameObject.AddComponent<PersistenceSceneLogic>();
