@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Engine;
 
-// Incentives (rewards for coming back at a given time) are kept in memory, by name.
+// Incentives (rewards for coming back at a given time) are kept with the user, one by name.
 public class IncentiveManager
 {
 	public const double NOON_CREDITS = 1000;
@@ -10,33 +10,21 @@ public class IncentiveManager
 	static IncentiveManager instance;
 	public static IncentiveManager Instance { get { if (instance == null) instance = new IncentiveManager(); return instance; } }
 
-	class Pending
-	{
-		public string Name;
-		public DateTime Due;
-		public Incentive Incentive;
-	}
-
-	readonly List<Pending> pending = new List<Pending>();
-
 	// Grants and returns the incentives that are due.
 	public List<Incentive> CollectRewards()
 	{
-		List<Incentive> due = new List<Incentive>();
 		User user = UserManager.Instance.User;
-		foreach (Pending p in pending.ToArray())
+		List<Incentive> due = user.Incentives.FindAll(i => i.Due <= DateTime.Now);
+		foreach (Incentive incentive in due)
 		{
-			if (p.Due > DateTime.Now)
-				continue;
-			pending.Remove(p);
-			foreach (Resource r in p.Incentive.Reward)
+			user.Incentives.Remove(incentive);
+			foreach (Resource r in incentive.Reward)
 			{
 				if (r.Name == "Credits")
 					user.Credits += r.Count;
 				else
 					user.UpdateResource(r);
 			}
-			due.Add(p.Incentive);
 		}
 		return due;
 	}
@@ -44,7 +32,7 @@ public class IncentiveManager
 	// Keeps the daily noon reward armed.
 	public void RefreshIncentives()
 	{
-		if (pending.Find(p => p.Name == "Noon") == null)
+		if (UserManager.Instance.User.Incentives.Find(i => i.Name == "Noon") == null)
 			FlushAndCreateNoonIncentive();
 	}
 
@@ -63,10 +51,11 @@ public class IncentiveManager
 
 	void Create(string name, DateTime due, Resource reward)
 	{
-		pending.RemoveAll(p => p.Name == name);
-		Incentive incentive = new Incentive();
+		List<Incentive> incentives = UserManager.Instance.User.Incentives;
+		incentives.RemoveAll(i => i.Name == name);
+		Incentive incentive = new Incentive { Name = name, Due = due };
 		if (reward != null)
 			incentive.Reward.Add(reward);
-		pending.Add(new Pending { Name = name, Due = due, Incentive = incentive });
+		incentives.Add(incentive);
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Engine
 {
@@ -34,6 +35,7 @@ namespace Engine
 		public Dictionary<string, double> Jackpots { get; set; }
 		// Versions of the user mods already run.
 		public List<int> AppliedMods { get; set; }
+		public List<Incentive> Incentives { get; set; }
 
 		public event Action<double, double> OnCreditsChanged;
 
@@ -67,6 +69,8 @@ namespace Engine
 				Jackpots = new Dictionary<string, double>();
 			if (AppliedMods == null)
 				AppliedMods = new List<int>();
+			if (Incentives == null)
+				Incentives = new List<Incentive>();
 			if (Level == null)
 				Level = GameConfig.Instance.GetLevelForExp(Exp);
 			if (CurrentLobby == 0)
@@ -238,6 +242,10 @@ namespace Engine
 			Dictionary<string, object> resources = new Dictionary<string, object>();
 			foreach (Resource r in Resources.Values)
 				resources[r.Name] = r.Count;
+			List<object> incentives = Incentives.ConvertAll(i => (object)new Dictionary<string, object>
+			{
+				{ "Name", i.Name }, { "Due", JsonUtil.Date(i.Due) }, { "Reward", i.Reward.ToDictionary(r => r.Name, r => (object)r.Count) }
+			});
 			Dictionary<string, object> d = new Dictionary<string, object>
 			{
 				{ "UserID", UserID }, { "Credits", Credits }, { "Exp", Exp }, { "BetAmount", BetAmount },
@@ -249,7 +257,8 @@ namespace Engine
 				{ "Resources", resources },
 				{ "Stats", new Dictionary<string, object> { { "PayerStatus", Stats.PayerStatus }, { "Inflows", Stats.Inflows } } },
 				{ "ViewedHelp", ViewedHelp }, { "Flags", Flags }, { "Jackpots", Jackpots },
-				{ "TournamentCollection", TournamentCollection.ToJson() }, { "AppliedMods", AppliedMods }
+				{ "TournamentCollection", TournamentCollection.ToJson() }, { "AppliedMods", AppliedMods },
+				{ "Incentives", incentives }
 			};
 			return MiniJSON.Json.Serialize(d);
 		}
@@ -284,7 +293,8 @@ namespace Engine
 				Flags = JsonUtil.List(d, "Flags").ConvertAll(o => (string)o),
 				Jackpots = new Dictionary<string, double>(),
 				TournamentCollection = TournamentCollection.FromJson(JsonUtil.Obj(d, "TournamentCollection")),
-				AppliedMods = JsonUtil.List(d, "AppliedMods").ConvertAll(Convert.ToInt32)
+				AppliedMods = JsonUtil.List(d, "AppliedMods").ConvertAll(Convert.ToInt32),
+				Incentives = new List<Incentive>()
 			};
 			foreach (KeyValuePair<string, object> r in JsonUtil.Obj(d, "Resources"))
 				user.Resources[r.Key] = new Resource { Name = r.Key, Count = Convert.ToDouble(r.Value) };
@@ -292,6 +302,13 @@ namespace Engine
 				user.Stats.Inflows[i.Key] = Convert.ToDouble(i.Value);
 			foreach (KeyValuePair<string, object> j in JsonUtil.Obj(d, "Jackpots"))
 				user.Jackpots[j.Key] = Convert.ToDouble(j.Value);
+			foreach (Dictionary<string, object> i in JsonUtil.Objs(d, "Incentives"))
+			{
+				Incentive incentive = new Incentive { Name = JsonUtil.Str(i, "Name"), Due = JsonUtil.Date(i, "Due") };
+				foreach (KeyValuePair<string, object> r in JsonUtil.Obj(i, "Reward"))
+					incentive.Reward.Add(new Resource { Name = r.Key, Count = Convert.ToDouble(r.Value) });
+				user.Incentives.Add(incentive);
+			}
 			return user;
 		}
 	}
