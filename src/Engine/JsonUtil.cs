@@ -8,7 +8,16 @@ namespace Engine
 	// Reading helpers for the JSON config files (MiniJSON gives long/double/string/bool/List/Dictionary).
 	static class JsonUtil
 	{
+		// A file that is not a JSON object is refused.
 		public static Dictionary<string, object> Read(Stream stream)
+		{
+			Dictionary<string, object> d = Parse(stream);
+			if (d == null)
+				throw new FormatException("Not a JSON object");
+			return d;
+		}
+
+		static Dictionary<string, object> Parse(Stream stream)
 		{
 			using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
 				return MiniJSON.Json.Deserialize(reader.ReadToEnd()) as Dictionary<string, object>;
@@ -16,7 +25,7 @@ namespace Engine
 
 		public static int Version(Stream stream)
 		{
-			return Int(Read(stream), "FileVersion", -1);
+			return Int(Parse(stream), "FileVersion", -1);
 		}
 
 		public static object Get(Dictionary<string, object> d, string key)
