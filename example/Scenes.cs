@@ -147,7 +147,9 @@ public static class Scenes
 	static tk2dUIItem LobbyButton(string name)
 	{
 		var button = Host.Prefab<tk2dUIItem>(name);
-		Hide(Child<tk2dUIProgressBar>(button, "ProgressBar"));
+		var bar = Child<tk2dUIProgressBar>(button, "ProgressBar");
+		Child<tk2dSprite>(bar, "Bar").SetSprite("ui_progress_bar");
+		Hide(bar);
 		return button;
 	}
 
