@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using System.Text.Json;
 using Xunit;
 
@@ -94,7 +93,7 @@ public class LobbyTests
 		using (var s = new Session())
 		{
 			string server = Serve(s, "Rewards/r7.bytes", "{\"Version\":7,\"Credits\":2500}");
-			string output = RunHere(s.Data, server, null, "wait 10", (Action<Assembly>)(game =>
+			string output = s.RunHere(null, "wait 10", (Action<Assembly>)(game =>
 			{
 				dynamic ui = game.GetType("UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) }).Invoke(null, new[] { game.GetType("UILogic") });
 				ui.StartCoroutine(ui.RedeemReward("r7"));
@@ -150,7 +149,7 @@ public class LobbyTests
 	{
 		using (var s = new Session())
 		{
-			string output = RunHere(s.Data, Example, game =>
+			string output = s.RunHere(game =>
 			{
 				dynamic sale = Activator.CreateInstance(game.GetType("SaleConfig"));
 				sale.StartTime = DateTime.Now.AddHours(-1);
@@ -189,8 +188,7 @@ public class LobbyTests
 	// The session's own content server's folder: the example's, with files (path, text, ...) added.
 	static string Serve(Session s, params string[] files)
 	{
-		s.ServeConfig(null);
-		string server = (string)typeof(Session).GetField("server", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s);
+		string server = s.ServeConfig(null);
 		foreach (string file in Directory.GetFiles(Example, "*", SearchOption.AllDirectories))
 			Write(server, Path.GetRelativePath(Example, file), File.ReadAllText(file));
 		for (int i = 0; i < files.Length; i += 2)
@@ -203,40 +201,5 @@ public class LobbyTests
 		dynamic list = Activator.CreateInstance(typeof(List<>).MakeGenericType(item.GetType()));
 		list.Add((dynamic)item);
 		return list;
-	}
-
-	// Runs the example here, loaded afresh (new statics); `before` and each Action step get the game's assembly.
-	static string RunHere(string data, string server, Action<Assembly> before, params object[] steps)
-	{
-		Environment.SetEnvironmentVariable("GAME_DATA", data);
-		Environment.SetEnvironmentVariable("REMOTE_GAME_BASE", "file://" + server);
-		var context = new Fresh();
-		var input = new Steps { Game = context.LoadFromAssemblyName(new AssemblyName("Game")), Queue = new Queue<object>(steps) };
-		before?.Invoke(input.Game);
-		var output = new StringWriter();
-		context.LoadFromAssemblyName(new AssemblyName("Example")).GetType("Program").GetMethod("Run").Invoke(null, new object[] { input, output });
-		return output.ToString();
-	}
-
-	sealed class Fresh : AssemblyLoadContext
-	{
-		protected override Assembly Load(AssemblyName name)
-		{
-			return name.Name == "Game" || name.Name == "Example" ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
-		}
-	}
-
-	sealed class Steps : TextReader
-	{
-		public Assembly Game;
-		public Queue<object> Queue;
-
-		public override string ReadLine()
-		{
-			object step;
-			while (Queue.TryDequeue(out step) && step is Action<Assembly>)
-				((Action<Assembly>)step)(Game);
-			return step as string;
-		}
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using Xunit;
 
 // The slot screens' calls, which nothing in the game makes yet: each test runs the example in a world of its own (the game
@@ -11,28 +10,19 @@ using Xunit;
 public class ScreenTests
 {
 	static Assembly game;
-	static StringWriter output;
 
-	// Actions run between the commands; the output is cut before each "screen".
+	// The screens after Mayan is opened; the steps as Session.RunHere takes them.
 	static string[] Play(params object[] steps)
 	{
-		var world = new AssemblyLoadContext(null, true);
-		Func<string, Assembly> load = name => world.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name + ".dll"));
-		game = load("Game"); // first: the example binds to it
-		output = new StringWriter();
 		using (var s = new Session())
-		{
-			Environment.SetEnvironmentVariable("GAME_DATA", s.Data);
-			object[] open = { "wait 10", "click PlayMayan", "wait 3", "click PlayButton" };
-			load("Example").GetType("Program").GetMethod("Run").Invoke(null, new object[] { new Steps { Next = new Queue<object>(open.Concat(steps)) }, output });
-		}
-		return output.ToString().Split('\f');
+			return s.RunHere(null, new object[] { "wait 10", "click PlayMayan", "wait 3", "click PlayButton" }.Concat(steps).ToArray()).Split('\f');
 	}
 
-	static Action Do(Action<dynamic, dynamic> call)
+	static Action<Assembly> Do(Action<dynamic, dynamic> call)
 	{
-		return () =>
+		return loaded =>
 		{
+			game = loaded;
 			dynamic logic = Objects("GameLogic")[0];
 			call(logic, logic.UI);
 		};
@@ -59,21 +49,6 @@ public class ScreenTests
 	{
 		foreach (string part in parts)
 			Assert.Equal(part[0] != '!', screen.Contains(part.TrimStart('!')));
-	}
-
-	sealed class Steps : TextReader
-	{
-		public Queue<object> Next;
-
-		public override string ReadLine()
-		{
-			while (Next.Count > 0 && Next.Peek() is Action)
-				((Action)Next.Dequeue())();
-			string line = Next.Count > 0 ? (string)Next.Dequeue() : null;
-			if (line == "screen")
-				output.Write('\f');
-			return line;
-		}
 	}
 
 	[Fact]

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
 
 // Runs the example host as its user does: a process of its own, commands on standard input, a data folder of its own.
 public sealed class Session : IDisposable
@@ -19,13 +22,14 @@ public sealed class Session : IDisposable
 		return path;
 	}
 
-	// A content server of its own that holds only this Config.txt (nothing for null).
-	public void ServeConfig(string json)
+	// A content server of its own that holds only this Config.txt (nothing for null); gives its folder.
+	public string ServeConfig(string json)
 	{
 		server = Folder();
 		Directory.CreateDirectory(Path.Combine(server, "Content", "1.0"));
 		if (json != null)
 			File.WriteAllText(Path.Combine(server, "Content", "1.0", "Config.txt"), json);
+		return server;
 	}
 
 	public static string AppFile(string name)
@@ -50,6 +54,54 @@ public sealed class Session : IDisposable
 			string output = p.StandardOutput.ReadToEnd();
 			p.WaitForExit();
 			return output;
+		}
+	}
+
+	static readonly object here = new object();
+
+	// Runs the example in this process, the game loaded afresh (its statics clean), for the calls no command makes: a
+	// string step is a command, an Action<Assembly> step runs between two commands, `before` before the start. Each
+	// "screen" starts with '\f' in the output.
+	public string RunHere(Action<Assembly> before, params object[] steps)
+	{
+		lock (here)
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA", Data);
+			Environment.SetEnvironmentVariable("GAME_SEED", Seed);
+			Environment.SetEnvironmentVariable("REMOTE_GAME_BASE", server == null ? "" : "file://" + server);
+			var context = new Fresh();
+			var input = new Steps { Game = context.LoadFromAssemblyName(new AssemblyName("Game")), Next = new Queue<object>(steps) };
+			if (before != null)
+				before(input.Game);
+			context.LoadFromAssemblyName(new AssemblyName("Example")).GetType("Program").GetMethod("Run").Invoke(null, new object[] { input, input.Output });
+			return input.Output.ToString();
+		}
+	}
+
+	sealed class Fresh : AssemblyLoadContext
+	{
+		public Fresh() : base(true) { }
+
+		protected override Assembly Load(AssemblyName name)
+		{
+			return name.Name == "Game" || name.Name == "Example" ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+		}
+	}
+
+	sealed class Steps : TextReader
+	{
+		public Assembly Game;
+		public Queue<object> Next;
+		public readonly StringWriter Output = new StringWriter();
+
+		public override string ReadLine()
+		{
+			object step;
+			while (Next.TryDequeue(out step) && step is Action<Assembly>)
+				((Action<Assembly>)step)(Game);
+			if ((step as string) == "screen")
+				Output.Write('\f');
+			return step as string;
 		}
 	}
 
