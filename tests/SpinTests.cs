@@ -190,12 +190,13 @@ public class SpinTests
 	public void ExpCrossingTwoLevelsGrantsBoth()
 	{
 		LoadConfig();
-		var user = new User { Level = GameConfig.Instance.Levels[0], Exp = 1600 };
+		var user = new User { Level = GameConfig.Instance.Levels[0], Exp = 1600, Resources = new Dictionary<string, Resource>() };
 
 		user.CheckLevelUp(false);
 
 		Assert.Equal(3, user.Level.LevelNum);
 		Assert.Equal(1000 + 1500, user.Credits);
+		Assert.Equal(5, user.GetResource("VIPPoints").Count);
 	}
 
 	// Level 3 unlocks ChineseGarden; no machine comes at level 4.

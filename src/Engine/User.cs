@@ -106,7 +106,13 @@ namespace Engine
 					break;
 				Level = nextLevel;
 				if (!silent)
+				{
 					Credits += nextLevel.CreditGrant;
+					// the level's VIP points, which the level-up dialogs announce
+					VIPPointsEntry points = GameConfig.Instance.VIPPoints.Find(p => p.Level == next);
+					if (points != null)
+						UpdateResource(new Resource { Name = "VIPPoints", Count = points.Points });
+				}
 			}
 		}
 
