@@ -20,7 +20,9 @@ public static class Scenes
 		Host.Asset("LobbyCards", cards.gameObject);
 		Host.Asset("Lobby1", Background("Lobby1", "lobby1_background"));
 		Host.Asset("Lobby2", Background("Lobby2", "lobby2_background"));
-		Host.Asset("HighRollerTransition", Host.Prefab<CameraTransitionType>("HighRollerTransition", t => t.TransitionType = "FlyUp").gameObject);
+		var transition = Host.Prefab<CameraTransitionType>("HighRollerTransition", t => t.TransitionType = "FlyUp");
+		transition.gameObject.AddComponent<tk2dSprite>().SetSprite("highroller_transition");
+		Host.Asset("HighRollerTransition", transition.gameObject);
 		foreach (string machine in Machines) Host.Asset(machine + "Machine", Machine(machine));
 
 		Dialog<GenericDialog>("GenericDialog");
@@ -100,6 +102,13 @@ public static class Scenes
 			if (part != ui.Camera.transform && part != ui.DialogLayer.transform && part != ui.ModalBG.transform && part != ui.FlipCamera.transform)
 				part.SetParent(ui.Camera.transform, false);
 		Child<tk2dTextMesh>(ui.FreeSpinSummaryDialog.transform, "SummaryText");
+		foreach (tk2dTextMesh jackpot in new[] { ui.MiniJackpot, ui.MajorJackpot, ui.GrandJackpot })
+			jackpot.transform.SetParent(ui.ProgressiveUI.transform, false);
+		ui.RedProgressiveToasterBetText.transform.SetParent(ui.RedProgressiveToaster.transform, false);
+		Child<tk2dTextMesh>(ui.GreenProgressiveToaster.transform, "Label").text = "Jackpot bet!";
+		ui.TournamentWindow.PlaceText.transform.SetParent(ui.TournamentWindow.Window.transform, false);
+		ui.AchievementsDialog.TrialPrefab.gameObject.AddComponent<tk2dTextMesh>();
+		ui.AchievementsDialog.LockedText.transform.SetParent(ui.AchievementsDialog.LockedDialog.transform, false);
 		Child<tk2dUIItem>(ui.AchievementUI.transform, "HelpTrigger");
 		tk2dUIItem spin = Child<tk2dUIItem>(ui.Camera, "SpinButton");
 		tk2dUIItem menu = Child<tk2dUIItem>(ui.Camera, "MenuButton");
@@ -137,6 +146,7 @@ public static class Scenes
 		Child<tk2dTextMesh>(lobby.BonusText.transform, "Label").text = "Daily Bonus!";
 		Child<tk2dSprite>(lobby.MapBG.transform, "Sky").SetSprite("map_sky");
 		lobby.MapCardPrefab.Background.SetSprite("card_frame");
+		lobby.MapCardPrefab.ProgressiveBackground.AddComponent<tk2dSprite>().SetSprite("card_progressive");
 		lobby.MuteOnSprite.transform.SetParent(lobby.MuteButton.transform, false);
 		lobby.MuteOffSprite.transform.SetParent(lobby.MuteButton.transform, false);
 		lobby.SaleTimer.transform.SetParent(lobby.SaleButton.transform, false);

@@ -8,7 +8,7 @@ public class AchievementInfoDialog : MonoBehaviour
 
 	public void Build(Engine.Config.Achievement achievement, User user)
 	{
-		Text.text = "Complete trials to earn rewards. Your progress:\n" + QuestDialog.Describe(user);
+		Text.text = achievement.Name + "\n" + achievement.Description + "\nProgress: " + achievement.GetProgress(user).ToString("n0") + " / " + achievement.Goal.ToString("n0");
 	}
 
 	void Start()

@@ -174,6 +174,7 @@ public class GameLogic : MonoBehaviour {
         }
 
         var isProgressive = IsMachineProgressive(loadTarget.MachineName);
+        this.UI.IsProgessiveEnabled = isProgressive;
 
         Bet = UserManager.Instance.SetBet(GetDefaultBet());
 
@@ -669,6 +670,7 @@ public class GameLogic : MonoBehaviour {
             this.UI.UpdateExp(UserManager.Instance.User.Exp, true);
             this.initRequired = false;
         }
+        if (this.UI.IsProgessiveEnabled) this.UI.UpdateProgressiveUI(this.CurrentSlotMachine.Config.Name);
 
         // make sure tournament ui is up
         if (UI.TournamentWindow != null &&

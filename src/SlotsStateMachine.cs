@@ -59,6 +59,7 @@ public class SlotsStateMachine : ScreenStateMachine
 		view.ShowStops(stops);
 		double win = view.Machine.Evaluate(stops, bet);
 		user.Credits += win;
+		RecordSpin(user, ui, win);
 		Level level = user.Level;
 		user.Exp += bet * level.ExpSpinMultiplier;
 		user.CheckLevelUp(false);
@@ -81,5 +82,30 @@ public class SlotsStateMachine : ScreenStateMachine
 		spinning = false;
 		if (Autospinning)
 			Spin();
+	}
+
+	// The spin counts toward the machine's tournament, the high-roller trials and the high-roller unlock.
+	void RecordSpin(User user, UILogic ui, double win)
+	{
+		Tournament tournament = user.GetTournamentForMachine(view.MachineName);
+		if (win > 0 && tournament != null && !tournament.Ended)
+		{
+			tournament.Score += win;
+			tournament.HasWonOneSpin = true;
+		}
+		HighRollerConfig highRoller = user.LastBundleConfig.HighRollerConfigs.Find(c => c.Id == view.MachineName);
+		if (highRoller != null)
+		{
+			user.UpdateResource(new Resource { Name = "HighRollerSpins", Count = 1 });
+			user.UpdateResource(new Resource { Name = "HighRollerWins", Count = win });
+		}
+		foreach (HighRollerConfig config in user.LastBundleConfig.HighRollerConfigs)
+		{
+			if (UserManager.Instance.GetExperiment("HighRoller") > 0 && !user.Resources.ContainsKey(config.GetUnlockKey()) && user.Credits >= config.CreditAmount)
+			{
+				user.Resources.Add(config.GetUnlockKey(), new Resource { Name = config.GetUnlockKey(), Count = 1 });
+				ui.ShowHighRollerUnlockDialog(config);
+			}
+		}
 	}
 }

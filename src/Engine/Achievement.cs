@@ -1,3 +1,5 @@
+using System;
+
 namespace Engine
 {
 	// A quest's progress, handed to the quest-complete dialog.
@@ -8,8 +10,28 @@ namespace Engine
 
 namespace Engine.Config
 {
-	// An achievement's definition, shown by the achievement info dialog.
+	// A high-roller trial: the user's Resource counts toward Goal; a trial opens once every trial of a lower Group is complete.
 	public class Achievement
 	{
+		public string Name { get; set; }
+		public string Description { get; set; }
+		public string Resource { get; set; }
+		public double Goal { get; set; }
+		public int Group { get; set; }
+
+		public double GetProgress(User user)
+		{
+			return Math.Min(user.GetResource(Resource).Count, Goal);
+		}
+
+		public bool IsComplete(User user)
+		{
+			return GetProgress(user) >= Goal;
+		}
+
+		public bool IsUnlocked(User user, GameConfig config)
+		{
+			return config.Achievements.TrueForAll(a => a.Group >= Group || a.IsComplete(user));
+		}
 	}
 }

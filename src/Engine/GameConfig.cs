@@ -27,6 +27,7 @@ namespace Engine
 		public List<VIPPointsEntry> VIPPoints { get; set; }
 		public List<TournamentConfig> TournamentConfigs { get; set; }
 		public List<ProgressiveJackpotConfig> ProgressiveJackpotConfigs { get; set; }
+		public List<Config.Achievement> Achievements { get; set; }
 		public Variants LevelVariants { get; set; }
 		public Variants MachineLevelVariants { get; set; }
 		public Variants MachineBetVariants { get; set; }
@@ -64,6 +65,9 @@ namespace Engine
 			ProgressiveJackpotConfigs = new List<ProgressiveJackpotConfig>();
 			foreach (Dictionary<string, object> j in JsonUtil.Objs(d, "Jackpots"))
 				ProgressiveJackpotConfigs.Add(new ProgressiveJackpotConfig { MachineName = JsonUtil.Str(j, "Machine"), JackpotName = JsonUtil.Str(j, "Name"), Seed = JsonUtil.Num(j, "Seed"), Max = JsonUtil.Num(j, "Max"), Step = JsonUtil.Num(j, "Step") });
+			Achievements = new List<Config.Achievement>();
+			foreach (Dictionary<string, object> a in JsonUtil.Objs(d, "Achievements"))
+				Achievements.Add(new Config.Achievement { Name = JsonUtil.Str(a, "Name"), Description = JsonUtil.Str(a, "Text"), Resource = JsonUtil.Str(a, "Resource"), Goal = JsonUtil.Num(a, "Goal"), Group = JsonUtil.Int(a, "Group") });
 			TournamentConfigs = new List<TournamentConfig>();
 			foreach (Dictionary<string, object> t in JsonUtil.Objs(d, "Tournaments"))
 				TournamentConfigs.Add(new TournamentConfig { Id = JsonUtil.Str(t, "Id"), Rewards = JsonUtil.List(t, "Rewards").ConvertAll(Convert.ToDouble) });
