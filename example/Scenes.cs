@@ -20,7 +20,9 @@ public static class Scenes
 		Host.Asset("LobbyCards", cards.gameObject);
 		Host.Asset("Lobby1", Background("Lobby1", "lobby1_background"));
 		Host.Asset("Lobby2", Background("Lobby2", "lobby2_background"));
-		Host.Asset("HighRollerTransition", Host.Prefab<CameraTransitionType>("HighRollerTransition", t => t.TransitionType = "FlyUp").gameObject);
+		var transition = Host.Prefab<CameraTransitionType>("HighRollerTransition", t => t.TransitionType = "FlyUp");
+		transition.gameObject.AddComponent<tk2dSprite>().SetSprite("highroller_transition");
+		Host.Asset("HighRollerTransition", transition.gameObject);
 		foreach (string machine in Machines) Host.Asset(machine + "Machine", Machine(machine));
 
 		Dialog<GenericDialog>("GenericDialog");
@@ -108,6 +110,13 @@ public static class Scenes
 		Child<tk2dTextMesh>(ui.FreeSpinSummaryDialog.transform, "SummaryText");
 		ui.BetReminderAmount.transform.SetParent(ui.BetReminderDialog.transform, false);
 		ui.SpinButtonArt.SetSprite("ui_button_no_chrome_green");
+		foreach (tk2dTextMesh jackpot in new[] { ui.MiniJackpot, ui.MajorJackpot, ui.GrandJackpot })
+			jackpot.transform.SetParent(ui.ProgressiveUI.transform, false);
+		ui.RedProgressiveToasterBetText.transform.SetParent(ui.RedProgressiveToaster.transform, false);
+		Child<tk2dTextMesh>(ui.GreenProgressiveToaster.transform, "Label").text = "Jackpot bet!";
+		ui.TournamentWindow.PlaceText.transform.SetParent(ui.TournamentWindow.Window.transform, false);
+		ui.AchievementsDialog.TrialPrefab.gameObject.AddComponent<tk2dTextMesh>();
+		ui.AchievementsDialog.LockedText.transform.SetParent(ui.AchievementsDialog.LockedDialog.transform, false);
 		Child<tk2dUIItem>(ui.AchievementUI.transform, "HelpTrigger");
 		ui.BoardWinDisplay.gameObject.AddComponent<Renderer>();
 		ui.TransitionDialog.AddComponent<tk2dUIItem>().OnClick += ui.UITransitionConfirm;
@@ -151,6 +160,7 @@ public static class Scenes
 		Child<tk2dTextMesh>(lobby.BonusText.transform, "Label").text = "Daily Bonus!";
 		Child<tk2dSprite>(lobby.MapBG.transform, "Sky").SetSprite("map_sky");
 		lobby.MapCardPrefab.Background.SetSprite("card_frame");
+		lobby.MapCardPrefab.ProgressiveBackground.AddComponent<tk2dSprite>().SetSprite("card_progressive");
 		lobby.MuteOnSprite.transform.SetParent(lobby.MuteButton.transform, false);
 		lobby.MuteOffSprite.transform.SetParent(lobby.MuteButton.transform, false);
 		lobby.SaleTimer.transform.SetParent(lobby.SaleButton.transform, false);

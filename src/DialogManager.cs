@@ -53,6 +53,9 @@ public class DialogManager
 		if (wasModal)
 			ui.Modal = ModalMode.Off;
 		OpenNext();
+		// completed quests wait for the open dialogs (after a quest's own dialog UILogic pumps them itself)
+		if (open == null && !(dialog is QuestCompleteDialog))
+			ui.PumpQuestCompletionDialogQueue();
 	}
 
 	private void OpenNext()

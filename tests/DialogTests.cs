@@ -15,7 +15,7 @@ public class DialogTests
 		using (var s = new Session())
 		{
 			string output = s.Run("wait 10\nclick MenuButton\nclick SoundButton\nclick TournamentButton\nscreen\nclick SupportButton\nwait 1\nclick OKButton\n"
-				+ "wait 1\nclick PlayMayan\nwait 3\nclick PlayButton\nwait 1\nclick MenuButton\nwait 1\nscreen\nclick MapButton\nwait 5\nscreen\n");
+				+ "wait 1\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\nclick PlayButton\nwait 1\nclick MenuButton\nwait 1\nscreen\nclick MapButton\nwait 5\nscreen\n");
 			string[] screen = Session.Screen(output);
 			string id = output.Split('\n').First(l => l.StartsWith("log: User Loaded - ")).Substring(19).Trim();
 
@@ -110,7 +110,7 @@ public class DialogTests
 	{
 		using (var s = new Session())
 		{
-			string[] screen = Session.Screen(s.Run("wait 10\nclick CollectButton\nwait 2\nclick PlayMayan\nwait 3\nscreen\nclick CollectButton\nwait 1\n"
+			string[] screen = Session.Screen(s.Run("wait 10\nclick CollectButton\nwait 2\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\nscreen\nclick CollectButton\nwait 1\n"
 				+ "click PlayButton\nwait 1\nclick QuestsButton\nwait 1\nscreen\n"));
 
 			Assert.Contains("        Text: \"Quest complete: Daily Bonus Collected!\\nReward: 500 credits, 100 exp\"", screen);
@@ -174,7 +174,7 @@ public class DialogTests
 			s.Seed = "5";
 			Write(s, "User.json", "{\"Credits\":25000,\"Exp\":499}");
 
-			string[] screen = Session.Screen(s.Run("wait 10\nclick PlayMayan\nwait 3\nclick PlayButton\nwait 1\nclick SpinButton\nwait 15\nscreen\nclick OKButton\nwait 2\nscreen\n"));
+			string[] screen = Session.Screen(s.Run("wait 10\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\nclick PlayButton\nwait 1\nclick SpinButton\nwait 15\nscreen\nclick OKButton\nwait 2\nscreen\n"));
 
 			Assert.Single(screen, l => l == "  Text: \"VIP Tier 0\"");
 		}

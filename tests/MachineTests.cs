@@ -26,7 +26,7 @@ public class MachineTests
 	static Session InLobbyTwo()
 	{
 		var s = new Session();
-		File.WriteAllText(Path.Combine(s.Data, "User.json"), "{\"UserID\":\"u\",\"Credits\":25000,\"Level\":10,\"CurrentLobby\":2}");
+		File.WriteAllText(Path.Combine(s.Data, "User.json"), "{\"UserID\":\"u\",\"Credits\":25000,\"Level\":10,\"CurrentLobby\":2,\"Flags\":[\"SeenTournamentIntroDialog\"]}");
 		return s;
 	}
 
@@ -35,7 +35,7 @@ public class MachineTests
 	{
 		using (var s = new Session())
 		{
-			string output = s.Run("wait 10\nclick PlayMayan\nwait 3\nscreen\nclick PlayButton\nwait 1\nkey Escape\nwait 5\nscreen\n" +
+			string output = s.Run("wait 10\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\nscreen\nclick PlayButton\nwait 1\nkey Escape\nwait 5\nscreen\n" +
 				"click PlayMayan\nwait 3\nscreen\nclick MenuButton\nwait 1\nclick HelpButton\nwait 1\nscreen\n");
 
 			string[] first = Between(output, "Machine_StartComplete", "Machine_HelpClosed");

@@ -11,7 +11,7 @@ using Xunit;
 [Collection("Unity world")]
 public class SpinTests
 {
-	const string Mayan = "wait 10\nclick PlayMayan\nwait 3\n";
+	const string Mayan = "wait 10\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\n";
 	// A server with only Config.txt fails the remote downloads: two network dialogs to close in the lobby.
 	const string OwnServer = "wait 10\nclick OKButton\nclick OKButton\nclick PlayMayan\nwait 3\n";
 
