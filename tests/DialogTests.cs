@@ -4,7 +4,6 @@ using System.Linq;
 using Engine;
 using Xunit;
 
-// Drives the Unity stand-in in this process too: one such class at a time.
 [Collection("Unity world")]
 public class DialogTests
 {

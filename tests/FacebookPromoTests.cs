@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// Drives the Unity stand-in in this process too: one such class at a time.
 [Collection("Unity world")]
 public class FacebookPromoTests
 {

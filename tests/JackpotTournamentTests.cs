@@ -7,7 +7,6 @@ using System.Text.Json;
 using Engine;
 using Xunit;
 
-// Drives the Unity stand-in in this process too: one such class at a time.
 [Collection("Unity world")]
 public class JackpotTournamentTests
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Drives the Unity stand-in in this process too: one such class at a time.
 [Collection("Unity world")]
 public class MachineTests
 {

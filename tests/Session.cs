@@ -118,3 +118,9 @@ public sealed class Session : IDisposable
 			Directory.Delete(server, true);
 	}
 }
+
+// The test classes that also drive the Unity stand-in (its statics) in the test process: one at a time.
+[Xunit.CollectionDefinition("Unity world")]
+public class UnityWorld
+{
+}
