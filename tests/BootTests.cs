@@ -50,7 +50,7 @@ public class BootTests
 			using (var s = new Session())
 			{
 				string saved = Session.AppFile(file).Replace("\"FileVersion\":1", "\"FileVersion\":" + version).Replace(from, to);
-				File.WriteAllText(Path.Combine(s.Data, file), saved);
+				s.Write(file, saved);
 
 				string[] screen = Session.Screen(s.Run("wait 10\nscreen\n"));
 
@@ -66,7 +66,7 @@ public class BootTests
 			string output = s.Run("wait 10\n");
 
 			Assert.Contains("\"LevelUpDialogv2\":1", output);
-			Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server", "Content", "1.0", "Config.txt")), File.ReadAllText(Path.Combine(s.Data, "Config.txt")));
+			Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server", "Content", "1.0", "Config.txt")), s.Read("Config.txt"));
 		}
 	}
 
@@ -81,7 +81,7 @@ public class BootTests
 		{
 			s.ServeConfig(server);
 			if (saved != null)
-				File.WriteAllText(Path.Combine(s.Data, "Config.txt"), saved);
+				s.Write("Config.txt", saved);
 
 			string experiments = s.Run("wait 10\n").Split('\n').First(l => l.Contains("[Stats] Experiments"));
 

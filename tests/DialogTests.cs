@@ -23,8 +23,8 @@ public class DialogTests
 			Assert.Single(screen, l => l == "        MapButton [button]");
 			Assert.Contains(screen, l => l.StartsWith("open: mailto:") && l.Contains(id));
 			Assert.Equal(2, output.Split('\n').Count(l => l == "log: Lobby Loaded"));
-			Assert.Contains("\"MuteMusic\":true,", UserFile(s));
-			Assert.Contains("\"TournamentsDisabled\":true,", UserFile(s));
+			Assert.Contains("\"MuteMusic\":true,", s.Read("User.json"));
+			Assert.Contains("\"TournamentsDisabled\":true,", s.Read("User.json"));
 		}
 	}
 
@@ -38,7 +38,7 @@ public class DialogTests
 		using (var s = new Session())
 		{
 			if (!vip)
-				Write(s, "Game.bytes", Game("\"VIPTiers\"", "\"Unused\""));
+				s.Write("Game.bytes", Game("\"VIPTiers\"", "\"Unused\""));
 
 			string[] screen = Session.Screen(s.Run("wait 10\nclick PurchaseButton\nwait 1\nclick BuyButton0\nscreen\nclick CloseButton\nwait 1\nscreen\n"));
 
@@ -46,7 +46,7 @@ public class DialogTests
 			Assert.Single(screen, l => l.EndsWith("Text: \"The purchase was not completed. You have not been charged.\""));
 			Assert.Equal(vip, screen.Contains("  TierText: \"Tier 0 (yours): +0% daily bonus\""));
 			Assert.Equal(2, screen.Count(l => l == "  CreditsText: \"25,000\""));
-			Assert.Contains("\"Credits\":25000,", UserFile(s));
+			Assert.Contains("\"Credits\":25000,", s.Read("User.json"));
 		}
 	}
 
@@ -79,13 +79,13 @@ public class DialogTests
 	{
 		using (var s = new Session())
 		{
-			Write(s, "User.json", "{\"Credits\":25000,\"Resources\":{\"VIPPoints\":10}}");
+			s.Write("User.json", "{\"Credits\":25000,\"Resources\":{\"VIPPoints\":10}}");
 
 			string[] screen = Session.Screen(s.Run("wait 10\nscreen\nclick CollectButton\nwait 2\n"));
 
 			Assert.Contains("    TierText: \"VIP Tier 1\"", screen);
 			Assert.Contains("  VIPLoungeButton [button]", screen);
-			Assert.Contains("\"Credits\":26100,", UserFile(s));
+			Assert.Contains("\"Credits\":26100,", s.Read("User.json"));
 		}
 	}
 
@@ -114,7 +114,7 @@ public class DialogTests
 
 			Assert.Contains("        Text: \"Quest complete: Daily Bonus Collected!\\nReward: 500 credits, 100 exp\"", screen);
 			Assert.Contains("        Text: \"Daily Bonus Collected: 0/1\"", screen);
-			Assert.Contains("\"Credits\":26500,\"Exp\":100,", UserFile(s));
+			Assert.Contains("\"Credits\":26500,\"Exp\":100,", s.Read("User.json"));
 		}
 	}
 
@@ -123,8 +123,8 @@ public class DialogTests
 	{
 		using (var s = new Session())
 		{
-			Write(s, "Game.bytes", Game("\"Quests\":[", "\"Quests\":[{\"Name\":\"Big_Spender\",\"Goal\":3,\"Credits\":200,\"Exp\":0},"));
-			Write(s, "User.json", "{\"Credits\":25000,\"Resources\":{\"Quest_Big_Spender\":3,\"Quest_Daily_Bonus_Collected\":1}}");
+			s.Write("Game.bytes", Game("\"Quests\":[", "\"Quests\":[{\"Name\":\"Big_Spender\",\"Goal\":3,\"Credits\":200,\"Exp\":0},"));
+			s.Write("User.json", "{\"Credits\":25000,\"Resources\":{\"Quest_Big_Spender\":3,\"Quest_Daily_Bonus_Collected\":1}}");
 
 			string[] screen = Session.Screen(s.Run("wait 10\nscreen\nclick CollectButton\nwait 1\nscreen\nclick CollectButton\nwait 1\nscreen\n"));
 
@@ -132,7 +132,7 @@ public class DialogTests
 			Assert.Equal(2, shown.Length);
 			Assert.Contains("Big Spender", shown[0]);
 			Assert.Contains("Daily Bonus Collected", shown[1]);
-			Assert.Contains("\"Credits\":25700,", UserFile(s));
+			Assert.Contains("\"Credits\":25700,", s.Read("User.json"));
 		}
 	}
 
@@ -156,7 +156,7 @@ public class DialogTests
 	{
 		using (var s = new Session())
 		{
-			Write(s, "Game.bytes", Game("\"Max\":20000", "\"Max\":11000"));
+			s.Write("Game.bytes", Game("\"Max\":20000", "\"Max\":11000"));
 
 			string[] screen = Session.Screen(s.Run("wait 12\nscreen\nwait 4\nscreen\n"));
 
@@ -171,7 +171,7 @@ public class DialogTests
 		using (var s = new Session())
 		{
 			s.Seed = "5";
-			Write(s, "User.json", "{\"Credits\":25000,\"Exp\":499}");
+			s.Write("User.json", "{\"Credits\":25000,\"Exp\":499}");
 
 			string[] screen = Session.Screen(s.Run("wait 10\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\nclick PlayButton\nwait 1\nclick SpinButton\nwait 15\nscreen\nclick OKButton\nwait 2\nscreen\n"));
 
@@ -189,16 +189,6 @@ public class DialogTests
 
 			Assert.DoesNotContain(screen, l => l.Contains("WatchButton") || l.Contains("free credits"));
 		}
-	}
-
-	static void Write(Session s, string name, string text)
-	{
-		File.WriteAllText(Path.Combine(s.Data, name), text);
-	}
-
-	static string UserFile(Session s)
-	{
-		return File.ReadAllText(Path.Combine(s.Data, "User.json"));
 	}
 
 	// The app's Game.bytes, newer (so the saved copy wins) and changed.

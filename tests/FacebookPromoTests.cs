@@ -8,17 +8,6 @@ public class FacebookPromoTests
 {
 	const string Login = "wait 10\nclick FacebookButton\nwait 1\nclick LoginButton\nwait 8\n";
 
-	static string Read(Session s, string file)
-	{
-		return File.ReadAllText(Path.Combine(s.Data, file));
-	}
-
-	static void Write(Session s, string file, string text)
-	{
-		Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(s.Data, file)));
-		File.WriteAllText(Path.Combine(s.Data, file), text);
-	}
-
 	static string User(int exp, int level, int lobby = 1)
 	{
 		return "{\"Credits\":25000,\"Exp\":" + exp + ",\"Level\":" + level + ",\"CurrentLobby\":" + lobby + "}";
@@ -37,15 +26,15 @@ public class FacebookPromoTests
 			Assert.Contains(screen, l => l.Contains("You've successfully connected!"));
 			Assert.Contains("  CreditsText: \"27,500\"", screen);
 			Assert.DoesNotContain("  FacebookButton [button]", screen);
-			Assert.Contains("\"FacebookId\":\"local-test-user\"", Read(s, "User.json"));
-			Assert.Contains("\"FBLoginBonus\":1", Read(s, "User.json"));
-			Write(s, "Parse/local-test-user.json", Read(s, "Parse/local-test-user.json").Replace("\"Exp\":0,", "\"Exp\":8000,").Replace("\"Level\":1,", "\"Level\":6,"));
+			Assert.Contains("\"FacebookId\":\"local-test-user\"", s.Read("User.json"));
+			Assert.Contains("\"FBLoginBonus\":1", s.Read("User.json"));
+			s.Write("Parse/local-test-user.json", s.Read("Parse/local-test-user.json").Replace("\"Exp\":0,", "\"Exp\":8000,").Replace("\"Level\":1,", "\"Level\":6,"));
 
 			string second = s.Run("wait 10\nscreen\n");
 
 			Assert.DoesNotContain("FBSyncCreditsGranted", second);
 			Assert.DoesNotContain("  FacebookButton [button]", Session.Screen(second));
-			Assert.Contains("\"Credits\":28500,\"Exp\":8000,", Read(s, "User.json"));
+			Assert.Contains("\"Credits\":28500,\"Exp\":8000,", s.Read("User.json"));
 		}
 	}
 
@@ -57,13 +46,13 @@ public class FacebookPromoTests
 	{
 		using (var s = new Session())
 		{
-			Write(s, "Parse/local-test-user.json", User(cloud, cloud > 0 ? 6 : 1));
-			Write(s, "User.json", User(local, local > 0 ? 6 : 1));
+			s.Write("Parse/local-test-user.json", User(cloud, cloud > 0 ? 6 : 1));
+			s.Write("User.json", User(local, local > 0 ? 6 : 1));
 
 			s.Run(Login);
 
-			Assert.Contains("\"Exp\":8000,\"BetAmount\":100,\"Level\":6,", Read(s, "User.json"));
-			Assert.Contains("\"Exp\":8000,", Read(s, "Parse/local-test-user.json"));
+			Assert.Contains("\"Exp\":8000,\"BetAmount\":100,\"Level\":6,", s.Read("User.json"));
+			Assert.Contains("\"Exp\":8000,", s.Read("Parse/local-test-user.json"));
 		}
 	}
 
@@ -73,8 +62,8 @@ public class FacebookPromoTests
 	{
 		using (var s = new Session())
 		{
-			Write(s, "Facebook/Login.txt", "local-test-user");
-			Write(s, "Facebook/Graph.json", "{\"Requests\":[{\"Id\":\"r1\",\"FromId\":\"f1\"},{\"Id\":\"r2\",\"FromId\":\"f2\"}],\"Friends\":[{\"Id\":\"f1\",\"Name\":\"Ann\"}]}");
+			s.Write("Facebook/Login.txt", "local-test-user");
+			s.Write("Facebook/Graph.json", "{\"Requests\":[{\"Id\":\"r1\",\"FromId\":\"f1\"},{\"Id\":\"r2\",\"FromId\":\"f2\"}],\"Friends\":[{\"Id\":\"f1\",\"Name\":\"Ann\"}]}");
 
 			string[] screen = Session.Screen(s.Run("wait 10\nscreen\nclick GiftButton\nwait 1\nscreen\nclick OpenButton\nwait 1\nscreen\nclick SendButton\nwait 1\nscreen\n"));
 
@@ -83,8 +72,8 @@ public class FacebookPromoTests
 			int[] at = shown.Select(m => Array.IndexOf(screen, m)).ToArray();
 			Assert.DoesNotContain(-1, at);
 			Assert.Equal(at.OrderBy(i => i), at);
-			Assert.Contains("\"Credits\":26000,", Read(s, "User.json"));
-			Assert.DoesNotContain("r1", Read(s, "Facebook/Graph.json"));
+			Assert.Contains("\"Credits\":26000,", s.Read("User.json"));
+			Assert.DoesNotContain("r1", s.Read("Facebook/Graph.json"));
 		}
 	}
 
@@ -98,14 +87,14 @@ public class FacebookPromoTests
 	{
 		using (var s = new Session())
 		{
-			Write(s, "User.json", User(exp, level, lobby));
+			s.Write("User.json", User(exp, level, lobby));
 
 			string output = s.Run("wait 10\nclick CollectButton\nwait 3\nscreen\nclick CrossPromoSprite\nwait 1\n");
 			string[] screen = Session.Screen(output);
 
 			Assert.Equal(cross, screen.Contains("  CrossPromoSprite <Image> [button]"));
 			Assert.Equal(cross, output.Contains("open: https://play.google.com/store/apps/details?id=com.rocketgames.bingo&campaign=RocketBingo&adgroup=Game&deep_link=rocketslots%3A%2F%2F"));
-			Assert.Equal(cross, Read(s, "User.json").Contains("CrossPromoClick_RocketBingo"));
+			Assert.Equal(cross, s.Read("User.json").Contains("CrossPromoClick_RocketBingo"));
 			Assert.Equal(multi, screen.Contains("  Text: \"2 new offers for you!\""));
 			Assert.Contains(lobby == 1 ? "  Lobby1(Clone) <lobby1_background>" : "  Lobby2(Clone) <lobby2_background>", screen);
 		}

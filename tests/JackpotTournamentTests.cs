@@ -17,13 +17,8 @@ public class JackpotTournamentTests
 	// The screens of a run (trimmed lines), one per "screen" command: the host answers the "end" after each as unknown.
 	static string[][] Screens(Session s, string user, string commands)
 	{
-		File.WriteAllText(Path.Combine(s.Data, "User.json"), "{\"UserID\":\"test\"," + user + "}");
+		s.Write("User.json", "{\"UserID\":\"test\"," + user + "}");
 		return s.Run(commands.Replace("screen\n", "screen\nend\n")).Split("unknown command end").Select(o => Session.Screen(o).Select(l => l.Trim()).ToArray()).ToArray();
-	}
-
-	static JsonElement SavedUser(Session s)
-	{
-		return JsonDocument.Parse(File.ReadAllText(Path.Combine(s.Data, "User.json"))).RootElement;
 	}
 
 	static string[] Shown(string[] screen, string name)
@@ -89,7 +84,7 @@ public class JackpotTournamentTests
 			Assert.Equal(2, toasts.Length);
 			Assert.Matches("^Text: \"\\w+ [A-Z]\\. just won the Mini Jackpot: 20,004!\"$", toasts[0]);
 			Assert.Matches("^Text: \"\\w+ [A-Z]\\. just won the Major Jackpot: 100,009!\"$", toasts[1]);
-			Assert.True(SavedUser(s).GetProperty("Jackpots").GetProperty("Safari_GrandJackpot").GetDouble() < 499999);
+			Assert.True(s.User().GetProperty("Jackpots").GetProperty("Safari_GrandJackpot").GetDouble() < 499999);
 		}
 	}
 
@@ -121,7 +116,7 @@ public class JackpotTournamentTests
 			Assert.Matches("^Place [1-5]$", Shown(screens[0], "PlaceText")[0].Split('"')[1]);
 			Assert.Contains("LinesText: \"Win 1,667\"", screens[1]);
 			Assert.Empty(Shown(screens[2], "PlaceText"));
-			JsonElement tournament = SavedUser(s).GetProperty("TournamentCollection").GetProperty("Tournaments").GetProperty("ChineseGarden");
+			JsonElement tournament = s.User().GetProperty("TournamentCollection").GetProperty("Tournaments").GetProperty("ChineseGarden");
 			Assert.True(tournament.GetProperty("HasWonOneSpin").GetBoolean());
 			Assert.Equal(1667, Math.Round(tournament.GetProperty("Score").GetDouble()));
 		}
@@ -141,7 +136,7 @@ public class JackpotTournamentTests
 
 			Assert.Equal(toast == null ? new string[0] : new[] { toast }, Shown(screens[0], "Text: \"You placed"));
 			Assert.Equal(new[] { "CreditDisplay: \"" + credits + "\"" }, Shown(screens[1], "CreditDisplay"));
-			Assert.Empty(SavedUser(s).GetProperty("TournamentCollection").GetProperty("Tournaments").EnumerateObject());
+			Assert.Empty(s.User().GetProperty("TournamentCollection").GetProperty("Tournaments").EnumerateObject());
 		}
 	}
 

@@ -22,7 +22,7 @@ public class LobbyTests
 			Assert.StartsWith("    Time: \"3:59:", screen.Take(collected).Last(l => l.Contains("Time:")));
 			Assert.Equal("  CreditsText: \"26,000\"", screen.Last(l => l.Contains("CreditsText")));
 			Assert.DoesNotContain(screen, l => l.Contains("SaleButton"));
-			JsonElement user = User(s);
+			JsonElement user = s.User();
 			Assert.Equal(1, Resource(user, "Quest_Daily_Bonus_Collected"));
 			Assert.Equal(user.GetProperty("LastCollection").GetDateTime().AddHours(4), Due(user, "DailyBonus"));
 		}
@@ -33,10 +33,10 @@ public class LobbyTests
 	{
 		using (var s = new Session())
 		{
-			Write(s.Data, "User.json", "{\"Credits\":500}");
+			s.Write("User.json", "{\"Credits\":500}");
 
 			Assert.Contains("  CreditsText: \"1,500\"", Session.Screen(s.Run("wait 10\nclick CollectButton\nwait 6\nscreen\n")));
-			Assert.Equal(10, Resource(User(s), "WinPoints"));
+			Assert.Equal(10, Resource(s.User(), "WinPoints"));
 		}
 	}
 
@@ -54,7 +54,7 @@ public class LobbyTests
 			Assert.Contains("    LastLobbyButton(Clone) [button]", screen[one..two]);
 			Assert.Contains("      PlayMayan [button]", screen[two..]);
 			Assert.DoesNotContain(screen[two..], l => l.Contains("Bar <"));
-			Assert.Equal(2, User(s).GetProperty("CurrentLobby").GetInt32());
+			Assert.Equal(2, s.User().GetProperty("CurrentLobby").GetInt32());
 		}
 	}
 
@@ -67,14 +67,14 @@ public class LobbyTests
 			string bundles = Session.AppFile("Bundles.bytes").Replace("\"FileVersion\":1", "\"FileVersion\":2").Replace("Uncover the temple's gold", "Served");
 			string server = Serve(s, "Content/1.0/Bundles.bytes", bundles, "Users/u5/UserMod.bytes",
 				"{\"Version\":3,\"Message\":\"A gift\",\"Credits\":5000,\"Resources\":{\"Tickets\":2},\"Experiments\":[{\"Name\":\"ModTest\",\"Value\":1}]}");
-			Write(s.Data, "User.json", "{\"UserID\":\"u5\"}");
+			s.Write("User.json", "{\"UserID\":\"u5\"}");
 
 			string first = s.Run("wait 10\nscreen\n");
-			Assert.Equal(bundles, File.ReadAllText(Path.Combine(s.Data, "Bundles.bytes")));
+			Assert.Equal(bundles, s.Read("Bundles.bytes"));
 			string[] cached = Directory.GetFiles(Path.Combine(s.Data, "Cache")).Select(File.ReadAllText).ToArray();
 			foreach (string bundle in new[] { "Viking", "LobbyCards" })
 				Assert.Contains(File.ReadAllText(Path.Combine(server, "Content/1.0/Android", bundle + ".unity3d")), cached);
-			Write(server, "Content/1.0/Bundles.bytes", "broken");
+			Session.Write(server, "Content/1.0/Bundles.bytes", "broken");
 			string second = s.Run("wait 10\nscreen\n");
 
 			Assert.Contains("    Text: \"A gift\"", first);
@@ -83,7 +83,7 @@ public class LobbyTests
 			Assert.Contains("error: Exception while retrieving bundle file", second);
 			Assert.Contains("      DescriptionText: \"Served\"", second);
 			Assert.Contains("  CreditsText: \"5,000\"", second);
-			Assert.Equal(2, Resource(User(s), "Tickets"));
+			Assert.Equal(2, Resource(s.User(), "Tickets"));
 		}
 	}
 
@@ -110,10 +110,10 @@ public class LobbyTests
 		using (var s = new Session())
 		{
 			string server = Serve(s);
-			Write(s.Data, "User.json", "{\"UserID\":\"u5\",\"Credits\":999500}");
+			s.Write("User.json", "{\"UserID\":\"u5\",\"Credits\":999500}");
 
 			string first = s.Run("wait 10\nclick HighRollerButton\nscreen\nclick OKButton\nclick CollectButton\nwait 1\nscreen\n");
-			Write(server, "Users/u5/UserMod.bytes", "{\"Version\":1,\"Credits\":100}");
+			Session.Write(server, "Users/u5/UserMod.bytes", "{\"Version\":1,\"Credits\":100}");
 			string second = s.Run("wait 10\nscreen\n");
 
 			string button = "  HighRollerButton [button]\n    Art <ui_button_chrome_";
@@ -121,7 +121,7 @@ public class LobbyTests
 			Assert.Contains(button + "gray>", first);
 			Assert.Contains(button + "blue>", first);
 			Assert.Contains(button + "blue>", second);
-			JsonElement user = User(s);
+			JsonElement user = s.User();
 			Assert.Equal(1000600, user.GetProperty("Credits").GetDouble());
 			Assert.Equal(1, Resource(user, "HighRollerUnlocked_HighRoller"));
 		}
@@ -134,11 +134,11 @@ public class LobbyTests
 		using (var s = new Session())
 		{
 			DateTime tomorrow = DateTime.Now.AddDays(1);
-			Write(s.Data, "User.json", "{\"Incentives\":[{\"Name\":\"Noon\",\"Due\":\"" + DateTime.Now.AddDays(-1).ToString("o") + "\",\"Reward\":{\"Credits\":1000}}," +
+			s.Write("User.json", "{\"Incentives\":[{\"Name\":\"Noon\",\"Due\":\"" + DateTime.Now.AddDays(-1).ToString("o") + "\",\"Reward\":{\"Credits\":1000}}," +
 				"{\"Name\":\"Gift\",\"Due\":\"" + tomorrow.ToString("o") + "\",\"Reward\":{\"Credits\":500}}]}");
 
 			Assert.Contains("  CreditsText: \"1,000\"", Session.Screen(s.Run("wait 10\nscreen\n")));
-			JsonElement user = User(s);
+			JsonElement user = s.User();
 			Assert.Equal(tomorrow, Due(user, "Gift"));
 			Assert.Equal(DateTime.Today.AddHours(DateTime.Now.Hour < 12 ? 12 : 36), Due(user, "Noon"));
 		}
@@ -163,11 +163,6 @@ public class LobbyTests
 		}
 	}
 
-	static JsonElement User(Session s)
-	{
-		return JsonDocument.Parse(File.ReadAllText(Path.Combine(s.Data, "User.json"))).RootElement;
-	}
-
 	static double Resource(JsonElement user, string name)
 	{
 		JsonElement count;
@@ -179,20 +174,14 @@ public class LobbyTests
 		return user.GetProperty("Incentives").EnumerateArray().Single(i => i.GetProperty("Name").GetString() == incentive).GetProperty("Due").GetDateTime();
 	}
 
-	static void Write(string folder, string path, string text)
-	{
-		Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, path)));
-		File.WriteAllText(Path.Combine(folder, path), text);
-	}
-
 	// The session's own content server's folder: the example's, with files (path, text, ...) added.
 	static string Serve(Session s, params string[] files)
 	{
 		string server = s.ServeConfig(null);
 		foreach (string file in Directory.GetFiles(Example, "*", SearchOption.AllDirectories))
-			Write(server, Path.GetRelativePath(Example, file), File.ReadAllText(file));
+			Session.Write(server, Path.GetRelativePath(Example, file), File.ReadAllText(file));
 		for (int i = 0; i < files.Length; i += 2)
-			Write(server, files[i], files[i + 1]);
+			Session.Write(server, files[i], files[i + 1]);
 		return server;
 	}
 

@@ -25,7 +25,7 @@ public class MachineTests
 	static Session InLobbyTwo()
 	{
 		var s = new Session();
-		File.WriteAllText(Path.Combine(s.Data, "User.json"), "{\"UserID\":\"u\",\"Credits\":25000,\"Level\":10,\"CurrentLobby\":2,\"Flags\":[\"SeenTournamentIntroDialog\"]}");
+		s.Write("User.json", "{\"UserID\":\"u\",\"Credits\":25000,\"Level\":10,\"CurrentLobby\":2,\"Flags\":[\"SeenTournamentIntroDialog\"]}");
 		return s;
 	}
 
@@ -49,7 +49,7 @@ public class MachineTests
 			Assert.Equal(1, Count(after, "Reel1: \"Mask / Idol / Jade\""));
 			Assert.Equal(0, Count(after, "PlayButton [button]"));
 			Assert.Equal(new[] { "  PlayButton [button]" }, Between(output, "UI_Menu_Help", null).Where(l => l.Contains("PlayButton") || l.Contains("Reel1")));
-			Assert.Contains("\"ViewedHelp\":[\"Mayan\"]", File.ReadAllText(Path.Combine(s.Data, "User.json")));
+			Assert.Contains("\"ViewedHelp\":[\"Mayan\"]", s.Read("User.json"));
 		}
 	}
 
@@ -61,9 +61,9 @@ public class MachineTests
 	{
 		using (var s = new Session())
 		{
-			File.WriteAllText(Path.Combine(s.Data, "User.json"), "{\"UserID\":\"u\",\"Credits\":" + credits + ",\"Level\":" + level + "}");
+			s.Write("User.json", "{\"UserID\":\"u\",\"Credits\":" + credits + ",\"Level\":" + level + "}");
 			if (bets != null)
-				File.WriteAllText(Path.Combine(s.Data, "Game.bytes"), Session.AppFile("Game.bytes").Replace("\"FileVersion\":1", "\"FileVersion\":2")
+				s.Write("Game.bytes", Session.AppFile("Game.bytes").Replace("\"FileVersion\":1", "\"FileVersion\":2")
 					.Replace("[[100,1],[200,1],[500,2],[1000,8]]", bets));
 
 			string[] screen = Session.Screen(s.Run("wait 10\nclick PlayMayan\nwait 3\nclick PlayButton\nwait 1\nscreen\n"));

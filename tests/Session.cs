@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.Json;
 
 // Runs the example host as its user does: a process of its own, commands on standard input, a data folder of its own.
 public sealed class Session : IDisposable
@@ -30,6 +31,29 @@ public sealed class Session : IDisposable
 		if (json != null)
 			File.WriteAllText(Path.Combine(server, "Content", "1.0", "Config.txt"), json);
 		return server;
+	}
+
+	// A file of the data folder, its folders made.
+	public void Write(string path, string text)
+	{
+		Write(Data, path, text);
+	}
+
+	public static void Write(string folder, string path, string text)
+	{
+		Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, path)));
+		File.WriteAllText(Path.Combine(folder, path), text);
+	}
+
+	public string Read(string path)
+	{
+		return File.ReadAllText(Path.Combine(Data, path));
+	}
+
+	// The saved user.
+	public JsonElement User()
+	{
+		return JsonDocument.Parse(Read("User.json")).RootElement;
 	}
 
 	public static string AppFile(string name)

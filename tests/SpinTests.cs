@@ -24,12 +24,12 @@ public class SpinTests
 	// A saved player who has seen the Mayan help, with these fields.
 	static void Player(Session s, string fields)
 	{
-		File.WriteAllText(Path.Combine(s.Data, "User.json"), "{\"UserID\":\"u\",\"ViewedHelp\":[\"Mayan\"]," + fields + "}");
+		s.Write("User.json", "{\"UserID\":\"u\",\"ViewedHelp\":[\"Mayan\"]," + fields + "}");
 	}
 
 	static double Saved(Session s, string field)
 	{
-		return JsonDocument.Parse(File.ReadAllText(Path.Combine(s.Data, "User.json"))).RootElement.GetProperty(field).GetDouble();
+		return s.User().GetProperty(field).GetDouble();
 	}
 
 	// Level 2 bets: 100, 200 and 500, which the machine starts with.
