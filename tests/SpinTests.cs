@@ -103,10 +103,11 @@ public class SpinTests
 		}
 	}
 
+	// Seed 1 loses the spin.
 	[Fact]
 	public void NewMachineLevelUpGoesToTheMachine()
 	{
-		using (var s = new Session())
+		using (var s = new Session { Seed = "1" })
 		{
 			Player(s, "\"Credits\":25000,\"Exp\":1400");
 
