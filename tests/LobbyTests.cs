@@ -78,6 +78,7 @@ public class LobbyTests
 			string second = s.Run("wait 10\nscreen\n");
 
 			Assert.Contains("    Text: \"A gift\"", first);
+			Assert.Contains("  CreditsText: \"5,000\"", first);
 			Assert.Contains("\"ModTest\":1", first);
 			Assert.DoesNotContain("UserMod_Executed", second);
 			Assert.Contains("error: Exception while retrieving bundle file", second);
