@@ -23,11 +23,11 @@ namespace UnityEngine
 		static List<Component> deferred;
 		static int deferDepth;
 		static List<Coroutine> routines = new List<Coroutine>();
-		static List<KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>> invokes = new List<KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>>();
+		static List<(float due, MonoBehaviour owner, string name)> invokes = new List<(float due, MonoBehaviour owner, string name)>();
 		static List<Object> doomed = new List<Object>();
 		static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static Dictionary<string, Object> assets = new Dictionary<string, Object>();
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static string pendingScene;
 		static AsyncOperation pendingLoad;
 
@@ -35,12 +35,6 @@ namespace UnityEngine
 		public static void Asset(string name, Object asset) { assets[name] = asset; }
 		internal static Object Asset(string name) { Object a; return assets.TryGetValue(name, out a) ? a : null; }
 		public static IEnumerable<GameObject> Roots { get { return live.Where(g => g.transform.parent == null).ToArray(); } }
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in live) if (go.name == name && go.activeInHierarchy) return go;
-			return null;
-		}
 
 		public static void Key(KeyCode key) { keys.Add(key); }
 
@@ -58,10 +52,10 @@ namespace UnityEngine
 			Broadcast("FixedUpdate");
 			Resume(typeof(WaitForFixedUpdate));
 			Broadcast("Update");
-			foreach (var inv in invokes.Where(i => i.Key <= time).ToArray())
+			foreach (var inv in invokes.Where(i => i.due <= time).ToArray())
 			{
 				invokes.Remove(inv);
-				if (inv.Value.Key != null) Send(inv.Value.Key, inv.Value.Value, null);
+				if (inv.owner != null) Send(inv.owner, inv.name, null);
 			}
 			Resume(null);
 			Resume(typeof(WaitForEndOfFrame));
@@ -213,7 +207,7 @@ namespace UnityEngine
 
 		internal static MethodInfo Method(Type t, string name, int args)
 		{
-			string key = t.FullName + "." + name + "/" + args;
+			var key = (t, name, args);
 			MethodInfo m;
 			if (methods.TryGetValue(key, out m)) return m;
 			for (Type b = t; b != null && m == null; b = b.BaseType)
@@ -243,12 +237,12 @@ namespace UnityEngine
 
 		internal static void Invoke(MonoBehaviour owner, string name, float delay)
 		{
-			invokes.Add(new KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>(time + delay, new KeyValuePair<MonoBehaviour, string>(owner, name)));
+			invokes.Add((time + delay, owner, name));
 		}
 
 		internal static void CancelInvoke(MonoBehaviour owner, string name)
 		{
-			invokes.RemoveAll(i => i.Value.Key == owner && (name == null || i.Value.Value == name));
+			invokes.RemoveAll(i => i.owner == owner && (name == null || i.name == name));
 		}
 
 		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string name)
@@ -405,7 +399,6 @@ namespace UnityEngine
 	public sealed class Debug
 	{
 		public static void Log(object message) { Host.Out.WriteLine("log: " + message); }
-		public static void LogWarning(object message) { Host.Out.WriteLine("warning: " + message); }
 		public static void LogError(object message) { Host.Out.WriteLine("error: " + message); }
 	}
 
