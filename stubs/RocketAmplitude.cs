@@ -1,4 +1,4 @@
-// Stand-in for RocketAmplitude (the studio's Amplitude analytics wrapper): keeps the browser info and logs it.
+// Stand-in for RocketAmplitude (the studio's Amplitude analytics wrapper): logs the browser info.
 using UnityEngine;
 
 public class RocketAmplitude
@@ -10,13 +10,8 @@ public class RocketAmplitude
 		get { return instance; }
 	}
 
-	public string OsVersion { get; private set; }
-	public string BrowserVersion { get; private set; }
-
 	public void setBrowserInfo(string osVersion, string browserVersion)
 	{
-		OsVersion = osVersion;
-		BrowserVersion = browserVersion;
 		Debug.Log("Amplitude browser info: " + osVersion + ", " + browserVersion);
 	}
 }

@@ -43,8 +43,8 @@ namespace Holoville.HOTween.Plugins.Core
 		protected abstract object endVal { get; set; }
 		protected abstract float GetSpeedBasedDuration(float p_speed);
 		protected abstract void SetChangeVal();
-		protected abstract void SetIncremental(int p_diffIncr);
-		protected abstract void SetIncrementalRestart();
+		protected virtual void SetIncremental(int p_diffIncr) { }
+		protected virtual void SetIncrementalRestart() { }
 		protected abstract void DoUpdate(float p_totElapsed);
 
 		internal Type ValueType
@@ -173,16 +173,6 @@ namespace Holoville.HOTween.Plugins.Core
 		protected override void SetChangeVal()
 		{
 			change = isRelative && !tweenObj.isFrom ? end : Add(end, start, -1);
-		}
-
-		protected override void SetIncremental(int p_diffIncr)
-		{
-			start = Add(start, change, p_diffIncr);
-		}
-
-		protected override void SetIncrementalRestart()
-		{
-			startVal = GetValue();
 		}
 
 		protected override void DoUpdate(float p_totElapsed)

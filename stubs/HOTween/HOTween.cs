@@ -50,7 +50,6 @@ namespace Holoville.HOTween
 		{
 			if (driver == null)
 			{
-				running.Clear();
 				driver = new GameObject("HOTween").AddComponent<HOTween>();
 				DontDestroyOnLoad(driver.gameObject);
 			}
