@@ -45,7 +45,7 @@ public class AssetBundleManager
 	// Warms the cache of the lobby cards bundle that PreLobbyLogic.LoadLobbyCards reads.
 	public void DownloadNewData()
 	{
-		string url = PlatformConstants.REMOTE_GAME_BASE + "/Content/" + PlatformConstants.GAME_VERSION + "/Android/LobbyCards.unity3d";
+		string url = PlatformConstants.ContentUrl(Util.GetPromoPlatform() + "/LobbyCards.unity3d");
 		int version = UserManager.Instance.User.LastBundleConfig.LobbyCardsVersion;
 		if (!IsCachedOrFailed(url, version))
 			RemoteAssets.Load<RemoteBundleConfig>(url, version).OnComplete = OnPromotedDownload;

@@ -7,8 +7,8 @@ public class LobbyLoader
 {
 	readonly RemoteLobby lobby;
 
-	public WWW Request { get; set; }
-	public GameObject LobbyBG { get; set; }
+	public WWW Request { get { return lobby.WWW; } }
+	public GameObject LobbyBG { get { return lobby.LobbyPrefab; } }
 
 	// The download is queued here and starts on the next frame.
 	public LobbyLoader(LobbyConfig config)
@@ -31,10 +31,6 @@ public class LobbyLoader
 		bool done = false;
 		lobby.OnComplete = delegate { done = true; };
 		while (!done)
-		{
-			Request = lobby.WWW;
 			yield return null;
-		}
-		LobbyBG = lobby.LobbyPrefab;
 	}
 }

@@ -28,11 +28,6 @@ public static class PlatformConstants
 	// The VIP features are on when the game data has VIP tiers.
 	public static T GetConfig<T>() where T : class
 	{
-		foreach (object config in new object[] { ParseConfig, Engine.GameConfig.Instance.VIP })
-		{
-			if (config is T)
-				return (T)config;
-		}
-		return null;
+		return ParseConfig as T ?? Engine.GameConfig.Instance.VIP as T;
 	}
 }

@@ -5,13 +5,11 @@ using UnityEngine;
 public class ScreenBehavior : MonoBehaviour
 {
 	protected ScreenStateMachine StateMachine;
-	string screenType;
 
 	// the message GameLogic sends the background when the screen shows
 	public string ScreenType
 	{
-		get { return screenType ?? GetType().Name; }
-		set { screenType = value; }
+		get { return GetType().Name; }
 	}
 
 	public ScreenStateMachine GetStateMachine()

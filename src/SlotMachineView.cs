@@ -22,13 +22,11 @@ public class SlotMachineView : ScreenBehavior
 				machine = GameConfig.Instance.GetMachine(MachineName);
 			return machine;
 		}
-		set { machine = value; }
 	}
 
 	public SlotConfig Config
 	{
 		get { return Machine.Config; }
-		set { Machine = new SlotMachine(value); }
 	}
 
 	public GameObject DooberTarget { get; set; }

@@ -28,7 +28,6 @@ namespace Engine.MultiPromo
 		public bool Loaded { get; set; }
 		public bool Preloaded { get; set; }
 		public MultiPromo ValidMultiPromo { get; set; }
-		public readonly Dictionary<string, Texture2D> Images = new Dictionary<string, Texture2D>();
 		int preloading;
 
 		// Loaded when a promo of the file runs today.
@@ -65,8 +64,6 @@ namespace Engine.MultiPromo
 			using (WWW www = new WWW(url))
 			{
 				yield return www;
-				if (string.IsNullOrEmpty(www.error))
-					Images[url] = www.texture;
 			}
 			if (--preloading == 0)
 			{

@@ -9,8 +9,6 @@ namespace Engine
 		Dictionary<string, object> variants;
 		Action<object> apply;
 
-		public int Variant { get; private set; }
-
 		public Variants(Dictionary<string, object> variants, Action<object> apply)
 		{
 			this.variants = variants;
@@ -22,7 +20,6 @@ namespace Engine
 			object data;
 			if (!variants.TryGetValue(variant.ToString(), out data))
 				return;
-			Variant = variant;
 			if (apply != null)
 				apply(data);
 		}
