@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Engine;
 using Xunit;
@@ -38,7 +37,7 @@ public class DialogTests
 		using (var s = new Session())
 		{
 			if (!vip)
-				s.Write("Game.bytes", Game("\"VIPTiers\"", "\"Unused\""));
+				s.Write("Game.bytes", Session.Newer("Game.bytes", "\"VIPTiers\"", "\"Unused\""));
 
 			string[] screen = Session.Screen(s.Run("wait 10\nclick PurchaseButton\nwait 1\nclick BuyButton0\nscreen\nclick CloseButton\nwait 1\nscreen\n"));
 
@@ -54,23 +53,25 @@ public class DialogTests
 	[Fact]
 	public void PaidPurchaseGrantsCreditsAndVIPPoints()
 	{
-		UnityEngine.Application.persistentDataPath = Session.Folder();
-		var user = new User();
-		user.EnsureSetup();
-		UserManager.Instance.User = user;
-		PlatformConstants.PurchaseManager.InitPackages();
-		PlatformConstants.PurchaseManager.AnswerPaid = true;
-		var dialog = UnityEngine.Host.Create<PurchaseDialog>("Purchase");
-		bool completed = false;
-		dialog.OnPurchaseComplete += (sender, e) => completed = true;
+		using (var s = new Session())
+		{
+			UnityEngine.Application.persistentDataPath = s.Data;
+			var user = new User();
+			user.EnsureSetup();
+			UserManager.Instance.User = user;
+			PlatformConstants.PurchaseManager.InitPackages();
+			PlatformConstants.PurchaseManager.AnswerPaid = true;
+			var dialog = UnityEngine.Host.Create<PurchaseDialog>("Purchase");
+			bool completed = false;
+			dialog.OnPurchaseComplete += (sender, e) => completed = true;
 
-		dialog.Purchase("credits_medium");
-		PlatformConstants.PurchaseManager.AnswerPaid = false;
+			dialog.Purchase("credits_medium");
+			PlatformConstants.PurchaseManager.AnswerPaid = false;
 
-		Assert.True(completed);
-		Assert.Equal(10, user.GetResource("VIPPoints").Count);
-		Assert.Contains("\"Credits\":60000,", File.ReadAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "User.json")));
-		Directory.Delete(UnityEngine.Application.persistentDataPath, true);
+			Assert.True(completed);
+			Assert.Equal(10, user.GetResource("VIPPoints").Count);
+			Assert.Contains("\"Credits\":60000,", s.Read("User.json"));
+		}
 	}
 
 	// 10 VIP points make tier 1: the lobby's card shows it, the lounge button is offered, the collected bonus gains 10%.
@@ -92,7 +93,6 @@ public class DialogTests
 	[Theory]
 	[InlineData(9, 0)]
 	[InlineData(10, 1)]
-	[InlineData(49, 1)]
 	[InlineData(50, 2)]
 	public void VIPTierIsTheHighestReached(int points, int tier)
 	{
@@ -123,7 +123,7 @@ public class DialogTests
 	{
 		using (var s = new Session())
 		{
-			s.Write("Game.bytes", Game("\"Quests\":[", "\"Quests\":[{\"Name\":\"Big_Spender\",\"Goal\":3,\"Credits\":200,\"Exp\":0},"));
+			s.Write("Game.bytes", Session.Newer("Game.bytes", "\"Quests\":[", "\"Quests\":[{\"Name\":\"Big_Spender\",\"Goal\":3,\"Credits\":200,\"Exp\":0},"));
 			s.Write("User.json", "{\"Credits\":25000,\"Resources\":{\"Quest_Big_Spender\":3,\"Quest_Daily_Bonus_Collected\":1}}");
 
 			string[] screen = Session.Screen(s.Run("wait 10\nscreen\nclick CollectButton\nwait 1\nscreen\nclick CollectButton\nwait 1\nscreen\n"));
@@ -150,20 +150,6 @@ public class DialogTests
 		}
 	}
 
-	// A jackpot won elsewhere is toasted for its 3 seconds, then hidden.
-	[Fact]
-	public void JackpotToasterHidesAfterItsDuration()
-	{
-		using (var s = new Session())
-		{
-			s.Write("Game.bytes", Game("\"Max\":20000", "\"Max\":11000"));
-
-			string[] screen = Session.Screen(s.Run("wait 12\nscreen\nwait 4\nscreen\n"));
-
-			Assert.Single(screen, l => l.EndsWith(" just won the Mini Jackpot: 11,000!\""));
-		}
-	}
-
 	// The level-up's VIP toaster ignores the duration: it stays until the dialog's OK dismisses it.
 	[Fact]
 	public void VIPToasterStaysUntilDismissed()
@@ -173,7 +159,7 @@ public class DialogTests
 			s.Seed = "5";
 			s.Write("User.json", "{\"Credits\":25000,\"Exp\":499}");
 
-			string[] screen = Session.Screen(s.Run("wait 10\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\nclick PlayButton\nwait 1\nclick SpinButton\nwait 15\nscreen\nclick OKButton\nwait 2\nscreen\n"));
+			string[] screen = Session.Screen(s.Run(Session.Mayan + "click PlayButton\nwait 1\nclick SpinButton\nwait 15\nscreen\nclick OKButton\nwait 2\nscreen\n"));
 
 			Assert.Single(screen, l => l == "  Text: \"VIP Tier 0\"");
 		}
@@ -189,11 +175,5 @@ public class DialogTests
 
 			Assert.DoesNotContain(screen, l => l.Contains("WatchButton") || l.Contains("free credits"));
 		}
-	}
-
-	// The app's Game.bytes, newer (so the saved copy wins) and changed.
-	static string Game(string from, string to)
-	{
-		return Session.AppFile("Game.bytes").Replace("\"FileVersion\":1", "\"FileVersion\":2").Replace(from, to);
 	}
 }

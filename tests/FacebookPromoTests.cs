@@ -104,17 +104,20 @@ public class FacebookPromoTests
 	[Fact]
 	public void RemoteAssetsQueueOnceAndComplete()
 	{
-		UnityEngine.Application.persistentDataPath = Session.Folder();
-		var manager = new RemoteAssetManager();
-		RemoteTexture[] assets = Enumerable.Range(0, 12).Select(i => manager.Load<RemoteTexture>("file:///missing/" + i + ".png")).ToArray();
-		int completed = 0;
-		foreach (RemoteTexture asset in assets)
-			asset.OnComplete = a => completed++;
+		using (var s = new Session())
+		{
+			UnityEngine.Application.persistentDataPath = s.Data;
+			var manager = new RemoteAssetManager();
+			RemoteTexture[] assets = Enumerable.Range(0, 12).Select(i => manager.Load<RemoteTexture>("file:///missing/" + i + ".png")).ToArray();
+			int completed = 0;
+			foreach (RemoteTexture asset in assets)
+				asset.OnComplete = a => completed++;
 
-		Assert.Same(assets[3], manager.Load<RemoteTexture>("file:///missing/3.png"));
-		UnityEngine.Host.Frame();
-		Assert.Equal(10, assets.Count(a => a.WWW != null));
-		UnityEngine.Host.Run(1);
-		Assert.Equal(12, completed);
+			Assert.Same(assets[3], manager.Load<RemoteTexture>("file:///missing/3.png"));
+			UnityEngine.Host.Frame();
+			Assert.Equal(10, assets.Count(a => a.WWW != null));
+			UnityEngine.Host.Run(1);
+			Assert.Equal(12, completed);
+		}
 	}
 }

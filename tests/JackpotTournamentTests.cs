@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.Json;
 using Engine;
 using Xunit;
@@ -10,7 +8,6 @@ using Xunit;
 [Collection("Unity world")]
 public class JackpotTournamentTests
 {
-	const string Seen = "\"Flags\":[\"SeenTournamentIntroDialog\"]";
 	const string EndedTournament = "\"TournamentCollection\":{\"Tournaments\":{\"ChineseGarden\":{\"EndTime\":\"2020-01-01T00:00:00Z\",\"Score\":3000,\"HasWonOneSpin\":true,"
 		+ "\"Players\":[{\"Name\":\"A\",\"Score\":5000},{\"Name\":\"B\",\"Score\":4000},{\"Name\":\"C\",\"Score\":2000}]}}}";
 
@@ -26,20 +23,13 @@ public class JackpotTournamentTests
 		return screen.Where(l => l.StartsWith(name)).ToArray();
 	}
 
-	static GameConfig Config()
-	{
-		if (!GameConfig.Instance.Loaded)
-			GameConfig.Instance.LoadConfig(new MemoryStream(Encoding.UTF8.GetBytes(Session.AppFile("Game.bytes"))));
-		return GameConfig.Instance;
-	}
-
 	// The lobby marks the progressive card; the bet dialog follows the help; the jackpots show; crossing MinBet 1,000 toasts.
 	[Fact]
 	public void ProgressiveMachine()
 	{
 		using (var s = new Session())
 		{
-			string[][] screens = Screens(s, "\"Credits\":10000,\"Exp\":17000,\"Level\":8," + Seen,
+			string[][] screens = Screens(s, "\"Credits\":10000,\"Exp\":17000,\"Level\":8," + Session.SeenTournamentIntro,
 				"wait 10\nscreen\nclick PlaySafari\nwait 3\nscreen\nclick PlayButton\nwait 1\nscreen\nclick BetButton2\nwait 1\nscreen\nclick BetSubtractButton\nwait 1\nscreen\n");
 
 			int card = Array.FindIndex(screens[0], l => l == "ProgressiveBackground <card_progressive>");
@@ -65,22 +55,23 @@ public class JackpotTournamentTests
 	{
 		using (var s = new Session())
 		{
-			string[][] screens = Screens(s, "\"Credits\":100000,\"Exp\":17000,\"Level\":8,\"ViewedHelp\":[\"Safari\"]," + Seen, "wait 10\nclick PlaySafari\nwait 3\nscreen\n");
+			string[][] screens = Screens(s, "\"Credits\":100000,\"Exp\":17000,\"Level\":8,\"ViewedHelp\":[\"Safari\"]," + Session.SeenTournamentIntro, "wait 10\nclick PlaySafari\nwait 3\nscreen\n");
 
 			Assert.Equal(new[] { "BetText0: \"200\"", "BetText1: \"500\"", "BetText2: \"2,500\"" }, Shown(screens[0], "BetText"));
 		}
 	}
 
-	// All three counters at their top: the first pass resets them and toasts two of the wins.
+	// All three counters at their top: the first pass resets them and toasts two of the wins, each hidden after its duration
+	// (Mini on the first screen only, Major on the second only, none on the third).
 	[Fact]
 	public void JackpotNews()
 	{
 		using (var s = new Session())
 		{
-			string[][] screens = Screens(s, "\"Credits\":25000,\"Jackpots\":{\"Safari_MiniJackpot\":19999,\"Safari_MajorJackpot\":99999,\"Safari_GrandJackpot\":499999}," + Seen,
+			string[][] screens = Screens(s, "\"Credits\":25000,\"Jackpots\":{\"Safari_MiniJackpot\":19999,\"Safari_MajorJackpot\":99999,\"Safari_GrandJackpot\":499999}," + Session.SeenTournamentIntro,
 				"wait 2\nscreen\nwait 3\nscreen\nwait 4\nscreen\n");
 
-			string[] toasts = screens.SelectMany(screen => Shown(screen, "Text: ")).Distinct().ToArray();
+			string[] toasts = screens.SelectMany(screen => Shown(screen, "Text: ")).ToArray();
 			Assert.Equal(2, toasts.Length);
 			Assert.Matches("^Text: \"\\w+ [A-Z]\\. just won the Mini Jackpot: 20,004!\"$", toasts[0]);
 			Assert.Matches("^Text: \"\\w+ [A-Z]\\. just won the Major Jackpot: 100,009!\"$", toasts[1]);
@@ -91,7 +82,7 @@ public class JackpotTournamentTests
 	[Fact]
 	public void JackpotCountersResetOnlyAtTheirTop()
 	{
-		Config();
+		Session.GameConfig();
 		var user = new User { Jackpots = new Dictionary<string, double> { { "Safari_MiniJackpot", 19995 }, { "Safari_MajorJackpot", 50000 } } };
 
 		List<JackpotResetEntry> resets = user.InitJackpotCounters();
@@ -110,7 +101,7 @@ public class JackpotTournamentTests
 		using (var s = new Session())
 		{
 			s.Seed = "6";
-			string[][] screens = Screens(s, "\"Credits\":25000,\"Exp\":1500,\"Level\":3,\"ViewedHelp\":[\"ChineseGarden\"]," + Seen,
+			string[][] screens = Screens(s, "\"Credits\":25000,\"Exp\":1500,\"Level\":3,\"ViewedHelp\":[\"ChineseGarden\"]," + Session.SeenTournamentIntro,
 				"wait 10\nclick PlayChineseGarden\nwait 3\nscreen\nclick SpinButton\nwait 3\nclick SpinButton\nwait 3\nscreen\nclick MenuButton\nwait 1\nclick TournamentButton\nwait 1\nscreen\n");
 
 			Assert.Matches("^Place [1-5]$", Shown(screens[0], "PlaceText")[0].Split('"')[1]);
@@ -132,7 +123,7 @@ public class JackpotTournamentTests
 		{
 			if (config != null)
 				s.ServeConfig(config);
-			string[][] screens = Screens(s, "\"Credits\":25000," + Seen + "," + EndedTournament, "wait 3\nscreen\nwait 7\nclick PlayMayan\nwait 3\nscreen\n");
+			string[][] screens = Screens(s, "\"Credits\":25000," + Session.SeenTournamentIntro + "," + EndedTournament, "wait 3\nscreen\nwait 7\nclick PlayMayan\nwait 3\nscreen\n");
 
 			Assert.Equal(toast == null ? new string[0] : new[] { toast }, Shown(screens[0], "Text: \"You placed"));
 			Assert.Equal(new[] { "CreditDisplay: \"" + credits + "\"" }, Shown(screens[1], "CreditDisplay"));
@@ -146,7 +137,7 @@ public class JackpotTournamentTests
 	[InlineData(1000, 3, 0)]
 	public void TournamentPlaceAndReward(double score, int place, double reward)
 	{
-		Config();
+		Session.GameConfig();
 		var tournament = new Tournament { Id = "ChineseGarden", Score = score };
 		foreach (double rival in new[] { 5000, 4000, 2000 })
 			tournament.Players.Add(new TournamentPlayer { Score = rival });
@@ -165,7 +156,7 @@ public class JackpotTournamentTests
 	{
 		using (var s = new Session())
 		{
-			string[][] screens = Screens(s, "\"Credits\":2000000,\"ViewedHelp\":[\"Mayan\"]," + Seen,
+			string[][] screens = Screens(s, "\"Credits\":2000000,\"ViewedHelp\":[\"Mayan\"]," + Session.SeenTournamentIntro,
 				"wait 10\nclick PlayMayan\nwait 3\nclick SpinButton\nwait 3\nscreen\nclick OKButton\nwait 4\nscreen\n"
 				+ "click Trial1\nwait 1\nscreen\nclick Trial3\nwait 1\nscreen\nclick RulesButton\nwait 1\nscreen\nclick PlayButton\nwait 1\nscreen\n"
 				+ "click PlayButton\nwait 1\nclick SpinButton\nwait 3\nclick AchievementButton\nwait 1\nscreen\n"
@@ -194,7 +185,7 @@ public class JackpotTournamentTests
 	[InlineData(5, 99999, false)]
 	public void LaterTrialsOpenWhenTheOpenOnesAreComplete(double spins, double wins, bool open)
 	{
-		GameConfig config = Config();
+		GameConfig config = Session.GameConfig();
 		var user = new User { Resources = new Dictionary<string, Resource> { { "HighRollerSpins", new Resource { Name = "HighRollerSpins", Count = spins } },
 			{ "HighRollerWins", new Resource { Name = "HighRollerWins", Count = wins } } } };
 

@@ -64,7 +64,7 @@ public class LobbyTests
 	{
 		using (var s = new Session())
 		{
-			string bundles = Session.AppFile("Bundles.bytes").Replace("\"FileVersion\":1", "\"FileVersion\":2").Replace("Uncover the temple's gold", "Served");
+			string bundles = Session.Newer("Bundles.bytes", "Uncover the temple's gold", "Served");
 			string server = Serve(s, "Content/1.0/Bundles.bytes", bundles, "Users/u5/UserMod.bytes",
 				"{\"Version\":3,\"Message\":\"A gift\",\"Credits\":5000,\"Resources\":{\"Tickets\":2},\"Experiments\":[{\"Name\":\"ModTest\",\"Value\":1}]}");
 			s.Write("User.json", "{\"UserID\":\"u5\"}");

@@ -25,7 +25,7 @@ public class MachineTests
 	static Session InLobbyTwo()
 	{
 		var s = new Session();
-		s.Write("User.json", "{\"UserID\":\"u\",\"Credits\":25000,\"Level\":10,\"CurrentLobby\":2,\"Flags\":[\"SeenTournamentIntroDialog\"]}");
+		s.Write("User.json", "{\"UserID\":\"u\",\"Credits\":25000,\"Level\":10,\"CurrentLobby\":2," + Session.SeenTournamentIntro + "}");
 		return s;
 	}
 
@@ -34,7 +34,7 @@ public class MachineTests
 	{
 		using (var s = new Session())
 		{
-			string output = s.Run("wait 10\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\nscreen\nclick PlayButton\nwait 1\nkey Escape\nwait 5\nscreen\n" +
+			string output = s.Run(Session.Mayan + "screen\nclick PlayButton\nwait 1\nkey Escape\nwait 5\nscreen\n" +
 				"click PlayMayan\nwait 3\nscreen\nclick MenuButton\nwait 1\nclick HelpButton\nwait 1\nscreen\n");
 
 			string[] first = Between(output, "Machine_StartComplete", "Machine_HelpClosed");
@@ -63,8 +63,7 @@ public class MachineTests
 		{
 			s.Write("User.json", "{\"UserID\":\"u\",\"Credits\":" + credits + ",\"Level\":" + level + "}");
 			if (bets != null)
-				s.Write("Game.bytes", Session.AppFile("Game.bytes").Replace("\"FileVersion\":1", "\"FileVersion\":2")
-					.Replace("[[100,1],[200,1],[500,2],[1000,8]]", bets));
+				s.Write("Game.bytes", Session.Newer("Game.bytes", "[[100,1],[200,1],[500,2],[1000,8]]", bets));
 
 			string[] screen = Session.Screen(s.Run("wait 10\nclick PlayMayan\nwait 3\nclick PlayButton\nwait 1\nscreen\n"));
 
@@ -108,11 +107,10 @@ public class MachineTests
 	[Fact]
 	public void CorruptBundleIsRecoveredThroughTheCrcPath()
 	{
-		string folder = Session.Folder();
-		try
+		using (var s = new Session())
 		{
-			Application.persistentDataPath = folder;
-			string file = Path.Combine(folder, "Viking.unity3d");
+			Application.persistentDataPath = s.Data;
+			string file = Path.Combine(s.Data, "Viking.unity3d");
 			File.WriteAllBytes(file, new byte[] { 0, 1, 2 });
 			var loader = new AssetBundleLoader();
 			IEnumerator load = loader.LoadBundle("file://" + file, 1, "VikingMachine");
@@ -126,10 +124,6 @@ public class MachineTests
 
 			Assert.NotNull(loader.Bundle);
 			Assert.True(Caching.IsVersionCached("file://" + file, 1));
-		}
-		finally
-		{
-			Directory.Delete(folder, true);
 		}
 	}
 

@@ -15,7 +15,7 @@ public class ScreenTests
 	static string[] Play(params object[] steps)
 	{
 		using (var s = new Session())
-			return s.RunHere(null, new object[] { "wait 10", "click PlayMayan", "wait 3", "click OKButton", "wait 1", "click PlayButton" }.Concat(steps).ToArray()).Split('\f');
+			return s.RunHere(null, Session.Mayan.TrimEnd('\n').Split('\n').Append("click PlayButton").Concat(steps).ToArray()).Split('\f');
 	}
 
 	static Action<Assembly> Do(Action<dynamic, dynamic> call)

@@ -5,18 +5,24 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text;
 using System.Text.Json;
 
 // Runs the example host as its user does: a process of its own, commands on standard input, a data folder of its own.
 public sealed class Session : IDisposable
 {
+	// Enters Mayan from the lobby and closes the tournament intro.
+	public const string Mayan = "wait 10\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\n";
+	// A saved user's flag (a field of User.json) that keeps the tournament intro from showing.
+	public const string SeenTournamentIntro = "\"Flags\":[\"SeenTournamentIntroDialog\"]";
+
 	public readonly string Data = Folder();
 	// The content server's folder; null keeps the example's own stand-in server.
 	string server;
 	// Seeds UnityEngine.Random where a test must know the reels.
 	public string Seed = "";
 
-	public static string Folder()
+	static string Folder()
 	{
 		string path = Path.Combine(Path.GetTempPath(), "slot-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(path);
@@ -61,6 +67,31 @@ public sealed class Session : IDisposable
 		return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", name));
 	}
 
+	// The app's file, newer (so a saved copy wins) and changed.
+	public static string Newer(string file, string from, string to)
+	{
+		return AppFile(file).Replace("\"FileVersion\":1", "\"FileVersion\":2").Replace(from, to);
+	}
+
+	// The app's Game.bytes, loaded in this process (once).
+	public static Engine.GameConfig GameConfig()
+	{
+		if (!Engine.GameConfig.Instance.Loaded)
+			Engine.GameConfig.Instance.LoadConfig(new MemoryStream(Encoding.UTF8.GetBytes(AppFile("Game.bytes"))));
+		return Engine.GameConfig.Instance;
+	}
+
+	// The environment the example reads: its data folder, its seed, its content server.
+	Dictionary<string, string> Variables()
+	{
+		return new Dictionary<string, string>
+		{
+			{ "GAME_DATA", Data },
+			{ "GAME_SEED", Seed },
+			{ "REMOTE_GAME_BASE", server == null ? "" : "file://" + server }
+		};
+	}
+
 	public string Run(string commands)
 	{
 		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll"))
@@ -68,9 +99,8 @@ public sealed class Session : IDisposable
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true
 		};
-		start.Environment["GAME_DATA"] = Data;
-		start.Environment["GAME_SEED"] = Seed;
-		start.Environment["REMOTE_GAME_BASE"] = server == null ? "" : "file://" + server;
+		foreach (KeyValuePair<string, string> variable in Variables())
+			start.Environment[variable.Key] = variable.Value;
 		using (Process p = Process.Start(start))
 		{
 			p.StandardInput.Write(commands);
@@ -90,9 +120,8 @@ public sealed class Session : IDisposable
 	{
 		lock (here)
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA", Data);
-			Environment.SetEnvironmentVariable("GAME_SEED", Seed);
-			Environment.SetEnvironmentVariable("REMOTE_GAME_BASE", server == null ? "" : "file://" + server);
+			foreach (KeyValuePair<string, string> variable in Variables())
+				Environment.SetEnvironmentVariable(variable.Key, variable.Value);
 			var context = new Fresh();
 			var input = new Steps { Game = context.LoadFromAssemblyName(new AssemblyName("Game")), Next = new Queue<object>(steps) };
 			if (before != null)

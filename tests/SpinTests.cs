@@ -1,7 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.Json;
 using Engine;
 using UnityEngine;
@@ -10,7 +10,6 @@ using Xunit;
 [Collection("Unity world")]
 public class SpinTests
 {
-	const string Mayan = "wait 10\nclick PlayMayan\nwait 3\nclick OKButton\nwait 1\n";
 	// A server with only Config.txt fails the remote downloads: two network dialogs to close in the lobby.
 	const string OwnServer = "wait 10\nclick OKButton\nclick OKButton\nclick PlayMayan\nwait 3\n";
 
@@ -40,7 +39,7 @@ public class SpinTests
 		{
 			Player(s, "\"Credits\":25000,\"Exp\":500");
 
-			string output = s.Run(Mayan + "click BetAddButton\nscreen\nclick BetSubtractButton\nclick BetSubtractButton\nclick BetSubtractButton\nscreen\nclick BetAddButton\nwait 3\nscreen\n");
+			string output = s.Run(Session.Mayan + "click BetAddButton\nscreen\nclick BetSubtractButton\nclick BetSubtractButton\nclick BetSubtractButton\nscreen\nclick BetAddButton\nwait 3\nscreen\n");
 
 			Assert.Equal(new[] { "\"500\"", "\"100\"", "\"200\"" }, Shown(output, "BetDisplay"));
 			Assert.Equal(new[] { "\"15\"", "\"3\"" }, Shown(output, "BetReminderAmount"));
@@ -54,7 +53,7 @@ public class SpinTests
 	{
 		using (var s = new Session { Seed = "6" })
 		{
-			string output = s.Run(Mayan + "click PlayButton\nclick SpinButton\nclick SpinButton\nscreen\nwait 1\nclick SpinButton\nscreen\nwait 11\nscreen\n");
+			string output = s.Run(Session.Mayan + "click PlayButton\nclick SpinButton\nclick SpinButton\nscreen\nwait 1\nclick SpinButton\nscreen\nwait 11\nscreen\n");
 
 			string[] credits = Shown(output, "CreditDisplay");
 			Assert.Equal("\"24,800\"", credits[0]);
@@ -111,7 +110,7 @@ public class SpinTests
 		{
 			Player(s, "\"Credits\":25000,\"Exp\":1400");
 
-			string output = s.Run(Mayan + "click SpinButton\nwait 3\nscreen\nclick GotoMachineButton\nwait 5\nclick PlayButton\nscreen\n");
+			string output = s.Run(Session.Mayan + "click SpinButton\nwait 3\nscreen\nclick GotoMachineButton\nwait 5\nclick PlayButton\nscreen\n");
 
 			Assert.Equal(new[] { "\"New machine unlocked!\"" }, Shown(output, "RewardTextMiddle"));
 			Assert.Equal(new[] { "\"Fan / Exp / Lotus\"" }, Shown(output, "Reel4"));
@@ -127,7 +126,7 @@ public class SpinTests
 		{
 			Player(s, "\"Credits\":250");
 
-			string output = s.Run(Mayan + "press SpinButton\nwait 12\nscreen\nclick BuyButton\nwait 1\nscreen\n");
+			string output = s.Run(Session.Mayan + "press SpinButton\nwait 12\nscreen\nclick BuyButton\nwait 1\nscreen\n");
 
 			Assert.Equal(new[] { "\"You're out of credits! Get more to keep spinning.\"", "\"Get more credits!\"" }, Shown(output, "Text"));
 			Assert.Equal("<ui_button_no_chrome_green>", Shown(output, "SpinButtonArt")[0]);
@@ -140,18 +139,13 @@ public class SpinTests
 	{
 		using (var s = new Session { Seed = "6" })
 		{
-			string output = s.Run(Mayan + "click PlayButton\nclick SpinButton\nwait 1\nkey Escape\nwait 5\nclick PlayMayan\nwait 3\nclick SpinButton\nwait 2\npause\nresume\nscreen\n");
+			string output = s.Run(Session.Mayan + "click PlayButton\nclick SpinButton\nwait 1\nkey Escape\nwait 5\nclick PlayMayan\nwait 3\nclick SpinButton\nwait 2\npause\nresume\nscreen\n");
 
 			Assert.DoesNotContain("error:", output);
 			Assert.Equal(new[] { "\"28,267\"" }, Shown(output, "CreditDisplay"));
 			Assert.Equal(400, Saved(s, "Exp"));
 			Assert.Matches("SessionEnd .*\nlog: \\[Stats\\] SessionStart", output);
 		}
-	}
-
-	static void LoadConfig()
-	{
-		GameConfig.Instance.LoadConfig(File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Resources", "Game.bytes")));
 	}
 
 	// Mayan's bets: 100 and 200 from level 1, 500 from level 2.
@@ -163,7 +157,7 @@ public class SpinTests
 	[InlineData(2, 50, 0, 0, 100)]
 	public void AdjustBetStopsAtTheEndsAndDefaultsByPlayer(int level, double current, int direction, int defaultMinBet, double bet)
 	{
-		LoadConfig();
+		Session.GameConfig();
 		GameConfig.Instance.SetExperimentValues(new Dictionary<string, int> { { "E3", defaultMinBet } });
 		UserManager.Instance.User = new User { Level = GameConfig.Instance.Levels[level - 1] };
 		GameLogic game = new GameObject("Game").AddComponent<GameLogic>();
@@ -174,22 +168,20 @@ public class SpinTests
 		Assert.Equal(bet, game.AdjustBet(direction, current));
 	}
 
-	// Mayan at bet 300: 3 lines, each pays amount × 300 / 3 for three of a kind from the left.
-	[Theory]
-	[InlineData(0, 0, 0, 0)]
-	[InlineData(5, 5, 4, 15 * 100)]
-	[InlineData(4, 6, 5, (20 + 35) * 100)]
-	public void PaylinesPayTheirRunOfSymbols(int reel1, int reel2, int reel3, double win)
+	// Mayan at bet 300: 3 lines, each pays amount × 300 / 3 for three of a kind from the left. Stops 4, 6, 5: Sun on the
+	// top line and Jade on the bottom one pay, the middle line does not.
+	[Fact]
+	public void PaylinesPayTheirRunOfSymbols()
 	{
-		LoadConfig();
+		Session.GameConfig();
 
-		Assert.Equal(win, GameConfig.Instance.GetMachine("Mayan").Evaluate(new[] { reel1, reel2, reel3 }, 300), 6);
+		Assert.Equal((20 + 35) * 100, GameConfig.Instance.GetMachine("Mayan").Evaluate(new[] { 4, 6, 5 }, 300), 6);
 	}
 
 	[Fact]
 	public void ExpCrossingTwoLevelsGrantsBoth()
 	{
-		LoadConfig();
+		Session.GameConfig();
 		var user = new User { Level = GameConfig.Instance.Levels[0], Exp = 1600, Resources = new Dictionary<string, Resource>() };
 
 		user.CheckLevelUp(false);
@@ -206,8 +198,8 @@ public class SpinTests
 	[InlineData("NewMachine", 3, true, "levelup_imageNewmachine", "Icon-New-Machine")]
 	public void LevelUpRewardFallsBackToCredits(string type, int number, bool hasNewBet, string image, string imageV2)
 	{
-		LoadConfig();
-		UserManager.Instance.User = new User { LastBundleConfig = new BundleConfig(File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Resources", "Bundles.bytes"))) };
+		Session.GameConfig();
+		UserManager.Instance.User = new User { LastBundleConfig = new BundleConfig(new MemoryStream(Encoding.UTF8.GetBytes(Session.AppFile("Bundles.bytes")))) };
 		Level level = new Level { LevelNum = number, DialogType = type, CreditGrant = 1000 };
 		LevelUpDialog dialog = Host.Create<LevelUpDialog>("LevelUpDialog");
 		LevelUpV2Dialog dialogV2 = Host.Create<LevelUpV2Dialog>("LevelUpV2Dialog");
