@@ -161,7 +161,7 @@ public sealed class Session : IDisposable
 	// The screen lines of an output, without the log.
 	public static string[] Screen(string output)
 	{
-		return output.Split('\n').Select(l => l.TrimEnd()).Where(l => !l.StartsWith("log: ") && !l.StartsWith("error: ") && !l.StartsWith("warning: ")).ToArray();
+		return output.Split('\n').Select(l => l.TrimEnd()).Where(l => !l.StartsWith("log: ") && !l.StartsWith("error: ")).ToArray();
 	}
 
 	public void Dispose()
