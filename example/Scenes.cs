@@ -110,8 +110,10 @@ public static class Scenes
 		Child<tk2dTextMesh>(ui.FreeSpinSummaryDialog.transform, "SummaryText");
 		ui.BetReminderAmount.transform.SetParent(ui.BetReminderDialog.transform, false);
 		ui.SpinButtonArt.SetSprite("ui_button_no_chrome_green");
-		foreach (tk2dTextMesh jackpot in new[] { ui.MiniJackpot, ui.MajorJackpot, ui.GrandJackpot })
+		foreach (Component jackpot in new Component[] { ui.MiniJackpot, ui.MajorJackpot, ui.GrandJackpot, ui.GreenProgressiveToaster.transform, ui.RedProgressiveToaster.transform })
 			jackpot.transform.SetParent(ui.ProgressiveUI.transform, false);
+		foreach (Component part in new Component[] { ui.AchievementButton, ui.FireText, ui.WaterText, ui.LightningText })
+			part.transform.SetParent(ui.AchievementUI.transform, false);
 		ui.RedProgressiveToasterBetText.transform.SetParent(ui.RedProgressiveToaster.transform, false);
 		Child<tk2dTextMesh>(ui.GreenProgressiveToaster.transform, "Label").text = "Jackpot bet!";
 		ui.TournamentWindow.PlaceText.transform.SetParent(ui.TournamentWindow.Window.transform, false);
@@ -135,7 +137,7 @@ public static class Scenes
 		ui.SlotUI = new[] { spin.gameObject, menu.gameObject, quests.gameObject };
 		Hide(ui.ModalBG.transform, ui.TransitionDialog.transform, ui.FreeSpinSummaryDialog.transform, ui.BigWin, ui.BetReminderDialog.transform,
 			ui.HelpDialog, ui.RateAppFlow, ui.GreenProgressiveToaster.transform, ui.RedProgressiveToaster.transform, ui.FreeSpinButtonText, ui.AutoSpinTextObject.transform,
-			ui.WatchToEarnButton, ui.ModalPrefab.transform, ui.MachineLevelUIHolder.transform);
+			ui.WatchToEarnButton, ui.ModalPrefab.transform, ui.MachineLevelUIHolder.transform, ui.ProgressiveUI.transform);
 
 		var persisted = Host.Create<PersistedLogicManager>("Persisted", null, p => p.UI = ui);
 		persisted.gameObject.AddComponent<PersistenceSceneLogic>();

@@ -176,6 +176,7 @@ public class GameLogic : MonoBehaviour {
 
         var isProgressive = IsMachineProgressive(loadTarget.MachineName);
         this.UI.IsProgessiveEnabled = isProgressive;
+        this.UI.ShowProgressiveUI();
 
         Bet = UserManager.Instance.SetBet(GetDefaultBet());
 

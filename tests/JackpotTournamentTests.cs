@@ -61,6 +61,20 @@ public class JackpotTournamentTests
 		}
 	}
 
+	// The jackpot UI and its toaster stay behind in Safari: Mayan, its help seen, shows neither.
+	[Fact]
+	public void JackpotUIOnlyInAProgressiveMachine()
+	{
+		using (var s = new Session())
+		{
+			string[][] screens = Screens(s, "\"Credits\":10000,\"Exp\":17000,\"Level\":8,\"ViewedHelp\":[\"Safari\",\"Mayan\"]," + Session.SeenTournamentIntro,
+				"wait 10\nclick PlaySafari\nwait 3\nclick BetButton2\nwait 1\nkey Escape\nwait 5\nclick PlayMayan\nwait 3\nscreen\n");
+
+			Assert.Contains("Reel1: \"Mask / Idol / Jade\"", screens[0]);
+			Assert.Empty(Shown(screens[0], "GrandJackpot").Concat(Shown(screens[0], "Label: \"Jackpot bet!\"")));
+		}
+	}
+
 	// All three counters at their top: the first pass resets them and toasts two of the wins, each hidden after its duration
 	// (Mini on the first screen only, Major on the second only, none on the third).
 	[Fact]
@@ -176,6 +190,19 @@ public class JackpotTournamentTests
 			Assert.Contains("Trial1: \"High Stakes: 1 / 5\" [button]", Shown(screens[6], "Trial"));
 			Assert.Contains("HighRollerTransition(Clone) <highroller_transition>", screens[7]);
 			Assert.Contains("MachineHUD <ui_highroller_reel_bg>", screens[8]);
+		}
+	}
+
+	// A regular machine has no achievement button: the trials are the high-roller room's.
+	[Fact]
+	public void NoAchievementButtonInARegularMachine()
+	{
+		using (var s = new Session())
+		{
+			string output = s.Run(Session.Mayan + "click PlayButton\nwait 1\nclick AchievementButton\nwait 1\nscreen\n");
+
+			Assert.Contains("no button AchievementButton", output);
+			Assert.Contains("Reel1: \"Mask / Idol / Jade\"", output);
 		}
 	}
 
