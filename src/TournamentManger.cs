@@ -55,6 +55,6 @@ public class TournamentManger
 	// The tournament leaves the user's collection when the server answers (callers may be walking the collection now).
 	public void CompleteTournament(string id)
 	{
-		server.CompleteTournament(id, UserManager.Instance.User.UserID, delegate { Collection.Tournaments.Remove(id); });
+		server.CompleteTournament(id, UserManager.Instance.User.UserID, delegate { Collection.Tournaments.Remove(id); UserManager.Instance.Save(); });
 	}
 }

@@ -145,6 +145,38 @@ public class JackpotTournamentTests
 		}
 	}
 
+	// A tournament that ends while its machine is played is paid once the machine is left.
+	[Fact]
+	public void TournamentEndedInItsMachineIsPaidAfterLeaving()
+	{
+		using (var s = new Session())
+		{
+			s.Write("User.json", "{\"UserID\":\"test\",\"Credits\":25000,\"Exp\":1500,\"Level\":3,\"ViewedHelp\":[\"ChineseGarden\"]," + Session.SeenTournamentIntro + "," + EndedTournament.Replace("2020", "2100") + "}");
+
+			string[] screens = s.RunHere(null, "wait 10", "click PlayChineseGarden", "wait 3",
+				(Action<System.Reflection.Assembly>)(game => ((dynamic)game.GetType("UserManager").GetProperty("Instance").GetValue(null)).User.TournamentCollection.Tournaments["ChineseGarden"].EndTime = DateTime.Now),
+				"wait 1", "screen", "key Escape", "wait 3", "screen").Split('\f');
+
+			Assert.DoesNotContain("You placed", screens[1]);
+			Assert.Contains("Text: \"You placed 3rd in the Chinese Garden tournament: +1000 credits!\"", screens[2]);
+			Assert.Contains("\"Credits\":26000,", s.Read("User.json"));
+			Assert.Empty(s.User().GetProperty("TournamentCollection").GetProperty("Tournaments").EnumerateObject());
+		}
+	}
+
+	// An ended tournament is reported on every update until it is completed; one without a winning spin leaves at once.
+	[Fact]
+	public void EndedTournamentWithoutAWinningSpinLeaves()
+	{
+		var user = new User { TournamentCollection = new TournamentCollection() };
+		foreach (string id in new[] { "Won", "Lost" })
+			user.TournamentCollection.Tournaments[id] = new Tournament { Id = id, EndTime = DateTime.Now, HasWonOneSpin = id == "Won" };
+
+		Assert.Equal(new[] { "Won" }, user.UpdateTournaments());
+		Assert.Equal(new[] { "Won" }, user.UpdateTournaments());
+		Assert.Equal(new[] { "Won" }, user.TournamentCollection.Tournaments.Keys);
+	}
+
 	// Rivals score 5000, 4000 and 2000; the config pays the first three places.
 	[Theory]
 	[InlineData(3000, 2, 1000)]

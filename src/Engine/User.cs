@@ -174,16 +174,20 @@ namespace Engine
 			return TournamentCollection.Tournaments.ContainsKey(id);
 		}
 
-		// The machines whose tournaments ended since the last call.
+		// The machines whose tournaments have ended, on every call until they are completed (the caller skips the machine
+		// being played); one without a winning spin has nothing to pay and leaves at once, so that the machine joins anew.
 		public List<string> UpdateTournaments()
 		{
 			List<string> ended = new List<string>();
-			foreach (Tournament t in TournamentCollection.Tournaments.Values)
+			foreach (Tournament t in new List<Tournament>(TournamentCollection.Tournaments.Values))
 			{
-				if (!t.Ended && DateTime.Now >= t.EndTime)
+				if (DateTime.Now >= t.EndTime)
 				{
 					t.Ended = true;
-					ended.Add(t.Id);
+					if (t.HasWonOneSpin)
+						ended.Add(t.Id);
+					else
+						TournamentCollection.Tournaments.Remove(t.Id);
 				}
 			}
 			return ended;
