@@ -7,7 +7,10 @@ public class FBLoginPrompt : MonoBehaviour
 	public tk2dUIItem LoginButton;
 	public tk2dUIItem CloseButton;
 
-	public event Action OnLoginFacebook;
+	Action onLoginFacebook;
+
+	// Each Show is answered once: the lobby subscribes again before every Show, and only that handler is kept.
+	public event Action OnLoginFacebook { add { onLoginFacebook = value; } remove { onLoginFacebook = null; } }
 
 	public void Show()
 	{
@@ -23,16 +26,15 @@ public class FBLoginPrompt : MonoBehaviour
 
 	private void Login()
 	{
-		Action login = OnLoginFacebook;
+		Action login = onLoginFacebook;
 		Hide();
 		if (login != null)
 			login();
 	}
 
-	// Each Show is answered once: the lobby subscribes again before every Show.
 	private void Hide()
 	{
-		OnLoginFacebook = null;
+		onLoginFacebook = null;
 		gameObject.SetActive(false);
 	}
 }

@@ -31,7 +31,7 @@ public class TournamentManger
 	{
 		TournamentPlayer player = Collection.UserPlayer ?? new TournamentPlayer { Name = "You" };
 		player.FacebookId = FB.UserId;
-		server.UpdatePlayer(UserManager.Instance.User.UserID, player, delegate(TournamentPlayer p) { Collection.UserPlayer = p; });
+		server.UpdatePlayer(UserManager.Instance.User.UserID, player, delegate(TournamentPlayer p) { Collection.UserPlayer = p; UserManager.Instance.Save(); });
 	}
 
 	public bool IsTournamentInializing(string id)

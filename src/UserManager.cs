@@ -173,6 +173,7 @@ public class UserManager
 		{
 			User.Exp = facebookUser.Exp;
 			User.CheckLevelUp(true);
+			GameStateMachine.Instance.Lobby.UpdateExp(User.Exp);
 		}
 		AddPersistence(FBParseSyncPersistence.FromParsePersistence(parse, facebookUser));
 		Save(true);

@@ -34,7 +34,21 @@ public class FacebookPromoTests
 
 			Assert.DoesNotContain("FBSyncCreditsGranted", second);
 			Assert.DoesNotContain("  FacebookButton [button]", Session.Screen(second));
+			Assert.Contains("    LevelText: \"Level 6\"", Session.Screen(second));
 			Assert.Contains("\"Credits\":28500,\"Exp\":8000,", s.Read("User.json"));
+		}
+	}
+
+	// The prompt the lobby opened by itself, opened again by the Facebook button, logs in once: one bonus.
+	[Fact]
+	public void PromptOpenedTwiceGrantsOneBonus()
+	{
+		using (var s = new Session())
+		{
+			s.Write("User.json", "{\"Credits\":25000,\"Resources\":{\"FBLoginPrompt\":1}}");
+
+			Assert.DoesNotContain("error:", s.Run(Login));
+			Assert.Contains("\"Credits\":27500,", s.Read("User.json"));
 		}
 	}
 
