@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // Machine background: GameLogic sends it messages. It plays the effect of a trigger point, shows a feature's transition
-// dialog until a transition hides it, and ducks its music; the other messages (screen types, sound settings) it ignores.
+// dialog until a transition hides it, and ducks its music, which follows the user's sound setting; the other messages
+// (screen types) it ignores.
 public class BGManager : MonoBehaviour
 {
 	// effects are not drawn: the effect playing shows as the art named after its trigger point
@@ -44,13 +45,18 @@ public class BGManager : MonoBehaviour
 
 	void DuckBGAudio(float time)
 	{
-		Music.volume = 0.25f;
+		Music.volume = UserManager.Instance.User.MuteMusic ? 0f : 0.25f;
 		CancelInvoke("RestoreMusic");
 		Invoke("RestoreMusic", time);
 	}
 
 	void RestoreMusic()
 	{
-		Music.volume = 1f;
+		Music.volume = UserManager.Instance.User.MuteMusic ? 0f : 1f;
+	}
+
+	void UpdateSounds()
+	{
+		RestoreMusic();
 	}
 }

@@ -31,10 +31,11 @@ public class MenuDialog : DialogView
 	public event Action OnSoundSettingsChanged;
 	public event Action OnTournamentSettingsChanged;
 
-	// source: "lobby" or "slotmachine"; the way back to the map only makes sense inside a machine.
+	// source: "lobby" or "slotmachine"; the way back to the map and the machine's help only make sense inside a machine.
 	public void Init(string source)
 	{
 		MapButton.gameObject.SetActive(source != "lobby");
+		HelpButton.gameObject.SetActive(source != "lobby");
 		Refresh();
 	}
 

@@ -6,7 +6,7 @@ using Xunit;
 [Collection("Unity world")]
 public class DialogTests
 {
-	// The lobby's menu flips sound and tournaments (saved), Support mails the user id; a machine's menu has Map back to the lobby.
+	// The lobby's menu flips sound and tournaments (saved), Support mails the user id; a machine's menu has Map back to the lobby and Help.
 	[Fact]
 	public void MenuFromLobbyAndMachine()
 	{
@@ -20,6 +20,7 @@ public class DialogTests
 			Assert.Contains("        SoundText: \"Sound: Off\"", screen);
 			Assert.Contains("        TournamentText: \"Tournaments: Off\"", screen);
 			Assert.Single(screen, l => l == "        MapButton [button]");
+			Assert.Single(screen, l => l == "        HelpButton [button]");
 			Assert.Contains(screen, l => l.StartsWith("open: mailto:") && l.Contains(id));
 			Assert.Equal(2, output.Split('\n').Count(l => l == "log: Lobby Loaded"));
 			Assert.Contains("\"MuteMusic\":true,", s.Read("User.json"));

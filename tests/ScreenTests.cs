@@ -146,7 +146,11 @@ public class ScreenTests
 				ui.ShowBoardBigWin(5f, Enum("BigWinType", "Huge"), null);
 				ui.CancelBigWin();
 				Assert.False(ui.BigWin.gameObject.activeSelf);
-			}));
+				g.DuckBGAudio(2f);
+			}),
+			// the menu's sound off silences the music, also after the ducking
+			"click MenuButton", "wait 1", "click SoundButton", "wait 3",
+			Do((g, ui) => Assert.Equal(0f, g.Background.Music.volume)));
 
 		Assert.Matches("\\(Clone\\): \"[1-4],", screens[1]);
 		Check(screens[1], "\"Free Spins!\"", "\"MEGA WIN!\"", "\"Big bet!\"", "\"You won 1,234 credits!\"");
