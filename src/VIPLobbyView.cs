@@ -12,18 +12,18 @@ public class VIPLobbyView : MonoBehaviour
 		bool show = VIPPurchaseDialog.CanShow();
 		gameObject.SetActive(show);
 		if (show)
-			UpdateVIPCard(VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
+			UpdateVIPCard(LastVIPTier = VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
 	}
 
+	// LastVIPTier is the tier the member card was last shown for (or the lobby opened with).
 	public void ShowVIPMemberCard()
 	{
-		UpdateVIPCard(VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
+		UpdateVIPCard(LastVIPTier = VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
 		((UILogic)FindObjectOfType(typeof(UILogic))).ShowVIPMemberDialog(false);
 	}
 
 	public void UpdateVIPCard(int tier)
 	{
-		LastVIPTier = tier;
 		TierText.text = "VIP Tier " + tier;
 	}
 }

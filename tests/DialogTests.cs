@@ -75,6 +75,21 @@ public class DialogTests
 		}
 	}
 
+	// A paid purchase that raises the tier shows the member card once its dialog closes, the card and the dialog at the new tier.
+	[Fact]
+	public void PurchaseRaisingTheTierShowsTheMemberCard()
+	{
+		using (var s = new Session())
+		{
+			s.Write("User.json", "{\"Credits\":25000,\"Resources\":{\"VIPPoints\":9}}");
+
+			string output = s.RunHere(game => ((dynamic)game.GetType("PlatformConstants").GetField("PurchaseManager").GetValue(null)).AnswerPaid = true,
+				"wait 10", "click PurchaseButton", "wait 1", "click BuyButton0", "wait 1", "click CloseButton", "wait 1", "screen");
+
+			Assert.Equal(2, Session.Screen(output).Count(l => l.EndsWith("TierText: \"VIP Tier 1\"")));
+		}
+	}
+
 	// 10 VIP points make tier 1: the lobby's card shows it, the lounge button is offered, the collected bonus gains 10%.
 	[Fact]
 	public void VIPTierCardAndBonusShare()
