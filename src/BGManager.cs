@@ -1,8 +1,8 @@
 using UnityEngine;
 
 // Machine background: GameLogic sends it messages. It plays the effect of a trigger point, shows a feature's transition
-// dialog until a transition hides it, and ducks its music, which follows the user's sound setting; the other messages
-// (screen types) it ignores.
+// dialog until a transition hides it or a screen shows (the message of its screen type), and ducks its music, which
+// follows the user's sound setting; the double or nothing screen's message it ignores.
 public class BGManager : MonoBehaviour
 {
 	// effects are not drawn: the effect playing shows as the art named after its trigger point
@@ -34,6 +34,16 @@ public class BGManager : MonoBehaviour
 	{
 		shown = dialog;
 		dialog.gameObject.SetActive(true);
+	}
+
+	void SlotMachineView()
+	{
+		HideTransition();
+	}
+
+	void PickRandomBonusView()
+	{
+		HideTransition();
 	}
 
 	void HideTransition()

@@ -4,7 +4,7 @@ using UnityEngine;
 // One screen of a machine (main slot, free spins, bonus, double or nothing).
 public class ScreenBehavior : MonoBehaviour
 {
-	protected ScreenStateMachine StateMachine;
+	protected ScreenStateMachine StateMachine = new ScreenStateMachine();
 
 	// the message GameLogic sends the background when the screen shows
 	public string ScreenType

@@ -5,11 +5,14 @@ public class TransitionDialog : MonoBehaviour
 {
 	public event Action OnComplete;
 
+	// Each showing is answered once: GameLogic subscribes again for every transition.
 	protected void Complete()
 	{
+		Action complete = OnComplete;
+		OnComplete = null;
 		gameObject.SetActive(false);
-		if (OnComplete != null)
-			OnComplete();
+		if (complete != null)
+			complete();
 	}
 }
 

@@ -86,6 +86,38 @@ public class ScreenTests
 		Check(screens[4], "Reel1:", "\"Playing 3 lines - Good Luck!\"", "!PickButton2");
 	}
 
+	// A second entry through the same dialog completes once; a None transition's dialog is gone once confirmed; each screen
+	// is found by its own state machine.
+	[Fact]
+	public void SecondEntryThroughADialogTransitionsOnce()
+	{
+		int complete = 0;
+		string[] screens = Play(
+			Do((g, ui) =>
+			{
+				g.TransitionComplete += (EventHandler)((o, e) => complete++);
+				Go(g, "Bonus", "None", "PickReward");
+			}),
+			"wait 1", "click PickButton1",
+			Do((g, ui) =>
+			{
+				Go(g, "MainSlot", "None");
+				Go(g, "Bonus", "None", "PickReward");
+			}),
+			"wait 1", "click PickButton1",
+			Do((g, ui) =>
+			{
+				Assert.Equal(3, complete);
+				foreach (dynamic screen in new[] { g.Bonus, g.Progressive, g.DoubleOrNothing })
+					Assert.Same(screen, g.LookupScreen(screen.GetStateMachine()));
+				Go(g, "MainSlot", "None");
+				Go(g, "FreeSpinSlot", "None", "TouchToBegin");
+			}),
+			"wait 1", "click TransitionDialog", "screen");
+
+		Check(screens[1], "Reel1:", "!TouchButton");
+	}
+
 	[Theory]
 	[InlineData("FreeSpinSlot", "Flip", "StartFreeSpinExit")]
 	[InlineData("Bonus", "FlashWhiteFast", "StartBonusExit")]
