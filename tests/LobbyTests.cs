@@ -58,6 +58,23 @@ public class LobbyTests
 		}
 	}
 
+	// A remote lobby file that is not an asset bundle is a logged error: the lobby opens without its background.
+	[Fact]
+	public void RemoteLobbyThatIsNotABundleStillOpens()
+	{
+		using (var s = new Session())
+		{
+			Serve(s, "Content/1.0/Android/Lobbies/Lobby2.unity3d", "\0not a bundle");
+			s.Write("User.json", "{\"Credits\":25000,\"Level\":10,\"CurrentLobby\":2}");
+
+			string output = s.Run("wait 10\nscreen\n");
+
+			Assert.Contains("error: The AssetBundle '", output);
+			Assert.Contains("      PlayViking [button]", output);
+			Assert.DoesNotContain("Lobby2(Clone)", output);
+		}
+	}
+
 	// The next start uses the saved bundles, skips the mod, only logs a broken Bundles.bytes.
 	[Fact]
 	public void NetworkUpdatesSaveTheBundlesAndApplyTheUserModOnce()

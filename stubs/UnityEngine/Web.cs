@@ -122,7 +122,12 @@ namespace UnityEngine
 					data = null;
 				}
 			}
-			if (err == null && cached != null && !File.Exists(cached) && AssetBundle.Names(data) != null)
+			if (err == null && version >= 0 && AssetBundle.Names(data) == null)
+			{
+				err = "The AssetBundle '" + url + "' can't be loaded: its data is not an AssetBundle";
+				data = null;
+			}
+			if (err == null && cached != null && !File.Exists(cached))
 			{
 				Directory.CreateDirectory(Path.GetDirectoryName(cached));
 				File.WriteAllBytes(cached, data);
