@@ -10,6 +10,11 @@ public class BGManager : MonoBehaviour
 	public AudioSource Music;
 	TransitionDialog shown;
 
+	void Start()
+	{
+		RestoreMusic();
+	}
+
 	void TriggerEffects(TriggerPoint trigger)
 	{
 		Effect.SetSprite(trigger.ToString());

@@ -182,6 +182,9 @@ public class ScreenTests
 			}),
 			// the menu's sound off silences the music, also after the ducking
 			"click MenuButton", "wait 1", "click SoundButton", "wait 3",
+			Do((g, ui) => Assert.Equal(0f, g.Background.Music.volume)),
+			// and a machine opened while muted starts silent
+			"key Escape", "wait 5", "click PlayMayan", "wait 3",
 			Do((g, ui) => Assert.Equal(0f, g.Background.Music.volume)));
 
 		Assert.Matches("\\(Clone\\): \"[1-4],", screens[1]);
