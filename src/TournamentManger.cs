@@ -52,9 +52,10 @@ public class TournamentManger
 		});
 	}
 
-	// The tournament leaves the user's collection when the server answers (callers may be walking the collection now).
+	// The tournament leaves the user's collection at once, so that no later update reports it again before the server answers.
 	public void CompleteTournament(string id)
 	{
-		server.CompleteTournament(id, UserManager.Instance.User.UserID, delegate { Collection.Tournaments.Remove(id); UserManager.Instance.Save(); });
+		Collection.Tournaments.Remove(id);
+		server.CompleteTournament(id, UserManager.Instance.User.UserID, delegate { UserManager.Instance.Save(); });
 	}
 }

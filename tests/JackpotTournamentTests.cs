@@ -164,6 +164,26 @@ public class JackpotTournamentTests
 		}
 	}
 
+	// Two fixed updates before the server answers (a slow frame) pay an ended tournament once.
+	[Fact]
+	public void EndedTournamentIsPaidOnce()
+	{
+		using (var s = new Session())
+		{
+			s.Write("User.json", "{\"UserID\":\"test\",\"Credits\":25000," + Session.SeenTournamentIntro + "," + EndedTournament.Replace("2020", "2100") + "}");
+
+			s.RunHere(null, "wait 10", (Action<System.Reflection.Assembly>)(game =>
+			{
+				dynamic persisted = game.GetType("PersistedLogicManager").GetProperty("Instance").GetValue(null);
+				((dynamic)game.GetType("UserManager").GetProperty("Instance").GetValue(null)).User.TournamentCollection.Tournaments["ChineseGarden"].EndTime = DateTime.Now;
+				for (int i = 0; i < 2; i++)
+					persisted.GetType().GetMethod("FixedUpdate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(persisted, null);
+			}), "wait 1");
+
+			Assert.Contains("\"Credits\":26000,", s.Read("User.json"));
+		}
+	}
+
 	// An ended tournament is reported on every update until it is completed; one without a winning spin leaves at once.
 	[Fact]
 	public void EndedTournamentWithoutAWinningSpinLeaves()
