@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Text.Json;
 using Engine;
+using Holoville.HOTween;
+using Holoville.HOTween.Plugins.Core;
 using UnityEngine;
 using Xunit;
 
@@ -146,6 +148,19 @@ public class SpinTests
 			Assert.Equal(400, Saved(s, "Exp"));
 			Assert.Matches("SessionEnd .*\nlog: \\[Stats\\] SessionStart", output);
 		}
+	}
+
+	// Credit counts roll in double precision: at tens of millions each credit of the way shows.
+	[Fact]
+	public void CreditRollUpKeepsLargeCountsExact()
+	{
+		NumberTweenScript credits = new GameObject("Credits").AddComponent<tk2dTextMesh>().gameObject.AddComponent<NumberTweenScript>();
+		credits.Value = 50000001;
+
+		HOTween.To(credits, 1f, new TweenParms().Prop("Value", new PlugDouble(50000011, EaseType.Linear)));
+		Host.Run(0.5f);
+
+		Assert.Equal(50000006, credits.Value, 0);
 	}
 
 	// Mayan's bets: 100 and 200 from level 1, 500 from level 2.

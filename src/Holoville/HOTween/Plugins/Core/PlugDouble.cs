@@ -94,7 +94,7 @@ namespace Holoville.HOTween.Plugins.Core
 
 		protected override void DoUpdate(float p_totElapsed)
 		{	
-			SetValue((double)ease(p_totElapsed, (float)typedStartVal, (float)changeVal, _duration, tweenObj.easeOvershootOrAmplitude, tweenObj.easePeriod));
+			SetValue(typedStartVal + changeVal * ease(p_totElapsed, 0, 1, _duration, tweenObj.easeOvershootOrAmplitude, tweenObj.easePeriod));
 		}
 
 		#endregion
