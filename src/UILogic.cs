@@ -1041,7 +1041,7 @@ public class UILogic : MonoBehaviour {
 
 	private void RateAppFlow_OnClose()
 	{
-		if (HasDialogBlock() && OnDialogBlockComplete != null)
+		if (!HasDialogBlock() && OnDialogBlockComplete != null)
 		{
 			OnDialogBlockComplete();
 		}

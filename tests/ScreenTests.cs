@@ -220,6 +220,21 @@ public class ScreenTests
 		Check(screens[4], "PlayMayan [button]");
 	}
 
+	// The rating prompt closed with no other dialog open ends the dialog block.
+	[Fact]
+	public void RatingPromptClosedAloneEndsTheDialogBlock()
+	{
+		int ended = 0;
+		Play(Do((g, ui) =>
+			{
+				ui.OnDialogBlockComplete += (Action)(() => ended++);
+				Assert.True(g.TryRateAppFlow(25.0));
+			}),
+			"wait 1", "click LaterButton");
+
+		Assert.Equal(1, ended);
+	}
+
 	[Fact]
 	public void OtherScreenCalls()
 	{
