@@ -305,6 +305,7 @@ public class UILogic : MonoBehaviour {
 	}
 	
 	void OnDestroy() {
+		UserManager.Instance.QuestComplete -= Instance_QuestComplete;
 	}
 
 	private void BigWin_OnMusicPlayed(float delay) {
