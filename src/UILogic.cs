@@ -176,7 +176,7 @@ public class UILogic : MonoBehaviour {
 	}
 
 	public void ToggleWatchToEarn(bool visible) {
-		if (AdManager.Instance.HasFullScreenAdReady) WatchToEarnButton.gameObject.SetActive(visible);
+		if (!visible || AdManager.Instance.HasFullScreenAdReady) WatchToEarnButton.gameObject.SetActive(visible);
 	}
 
 	private void QuestCompleteDialog_OnReward() {
