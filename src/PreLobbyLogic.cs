@@ -214,7 +214,7 @@ public class PreLobbyLogic : MonoBehaviour
 
 	public IEnumerator LoadLobbyCards()
 	{
-		string platformFolder = "Android/";
+		string platformFolder = Util.GetPromoPlatform() + "/";
 
 		bool loadedFromCache = false;
 		if (Caching.IsVersionCached(PlatformConstants.REMOTE_GAME_BASE + "/Content/" + PlatformConstants.GAME_VERSION + "/" + platformFolder + "LobbyCards.unity3d", UserManager.Instance.User.LastBundleConfig.LobbyCardsVersion))

@@ -75,7 +75,7 @@ public class RemoteAssetManager {
 	/// <returns>The bundle URL.</returns>
 	/// <param name="bundle">Bundle.</param>
 	public static string GetBundleUrl(BundleDescription bundle) {
-		string platform = "Android/";
+		string platform = Util.GetPromoPlatform() + "/";
 		return bundle.GetURL(platform, PlatformConstants.GAME_VERSION + "/");
 	}
 
