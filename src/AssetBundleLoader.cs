@@ -45,6 +45,8 @@ public class AssetBundleLoader {
 
 			if(retryCount > 2) {
 				StatsManager.Instance.LogEvent("MachineLoadFail", new Dictionary<string, object>() {{"machine", machineName}});
+				m_WWW.Dispose();
+				m_WWW = null;
 				break;
 			}
 
