@@ -273,12 +273,7 @@ public class LobbyLogic : MonoBehaviour
 
 	void UpdateLobbyMusicVolume()
 	{
-		if (LobbyBGInstance == null)
-			return;
-
-		var audio = LobbyBGInstance.GetComponent<AudioSource>();
-		if (audio == null)
-			return;
+		var audio = LobbyBGInstance == null ? null : LobbyBGInstance.GetComponent<AudioSource>();
 
 		if (UserManager.Instance.User.MuteMusic)
 		{
