@@ -236,8 +236,8 @@ public class PreLobbyLogic : MonoBehaviour
 			Debug.Log("Lobby cards loaded locally");
 		}
 
-		Progress += .2f;
 		reportDeltaTime("LobbyCards");
+		Progress += .2f;
 		yield return null;
 	}
 
