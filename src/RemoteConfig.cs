@@ -69,7 +69,8 @@ public class RemoteConfig
 	public Dictionary<string, object> LoadDeserializedConfigObjectFromWeb(WWW remoteFile) {
 		if(string.IsNullOrEmpty(remoteFile.error)) {
 			Dictionary<string, object> deserializedObject = Json.Deserialize(remoteFile.text) as Dictionary<string, object>; 
-			File.WriteAllBytes(Application.persistentDataPath + "/Config.txt", remoteFile.bytes);
+			if(deserializedObject != null)
+				File.WriteAllBytes(Application.persistentDataPath + "/Config.txt", remoteFile.bytes);
 			
 			return deserializedObject;
 		} else {
@@ -135,7 +136,7 @@ public class RemoteConfig
 				Experiment experiment = new Experiment();
 	            Dictionary<string, object> ex = e as Dictionary<string, object>;
 				if(ex == null) continue;
-				string salt = experiment.Name;
+				string salt = ex["Name"] as string;
 				if(ex.ContainsKey("Salt")) {
 					salt = ex["Salt"] as string;
 				}
