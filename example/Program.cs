@@ -47,10 +47,14 @@ public static class Program
 					Host.Pause(words[0] == "pause");
 					break;
 				case "key":
-					Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+					KeyCode key;
+					if (Enum.TryParse(words.ElementAtOrDefault(1), out key)) Host.Key(key);
+					else output.WriteLine("no key " + words.ElementAtOrDefault(1));
 					break;
 				case "wait":
-					Host.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+					float seconds;
+					if (float.TryParse(words.ElementAtOrDefault(1), System.Globalization.CultureInfo.InvariantCulture, out seconds)) Host.Run(seconds);
+					else output.WriteLine("no seconds " + words.ElementAtOrDefault(1));
 					continue;
 				case "screen":
 					foreach (GameObject root in Host.Roots) Print(root, 0, output);
