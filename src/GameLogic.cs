@@ -122,13 +122,13 @@ public class GameLogic : MonoBehaviour {
         StatsManager.Instance.QuickEvent("Machine_Started");
         this.UI = (UILogic)FindObjectOfType(typeof(UILogic));
         this.UI.HelpDialog = this.HelpDialog;
-        this.HelpDialog.OnPlayClicked += new Action(this.UIHelpClosed);
+        this.HelpDialog.OnPlayClicked += this.UIHelpClosed;
         this.HelpDialog.BuildDialog(this.CurrentSlotMachine.Config, this.ArtSet);
         tk2dUIManager.Instance.UICamera = this.UI.Camera;
         this.UI.Camera.gameObject.SetActive(true);
 
         // Build dynamic screens
-        DoubleOrNothing = Instantiate(DoubleOrNothingPrefab) as ScreenBehavior;
+        DoubleOrNothing = Instantiate(DoubleOrNothingPrefab);
         Screens[3] = DoubleOrNothing;
 
         CurrentScreen = MainSlot;
@@ -151,7 +151,7 @@ public class GameLogic : MonoBehaviour {
         // HR logic now that it's done:
         if (loadTarget.IsHighRoller && this.UI.AchievementsDialog != null) {
 
-            this.AchievementDialog = Instantiate(this.UI.AchievementsDialog) as AchievementDialog;
+            this.AchievementDialog = Instantiate(this.UI.AchievementsDialog);
             this.AchievementDialog.Build(UserManager.Instance.User, GameConfig.Instance);
             this.AchievementDialog.LobbyButton.OnClick += () => {
                 if (this.OnGotoLobby != null) {
@@ -170,7 +170,7 @@ public class GameLogic : MonoBehaviour {
             this.AchievementDialog.OnInfoClick += AchievementInfo_OnClick;
             this.AchievementDialog.OnLockedClick += AchievementInfo_OnLockedClick;
 
-            this.AchievementInfoDialog = Instantiate(this.UI.AchievementInfoDialog) as AchievementInfoDialog;
+            this.AchievementInfoDialog = Instantiate(this.UI.AchievementInfoDialog);
             this.AchievementInfoDialog.gameObject.SetActive(false);
         }
 
@@ -244,7 +244,7 @@ public class GameLogic : MonoBehaviour {
 
 
         GameStateMachine.Instance.Game = this;
-        (GameStateMachine.Instance.CurrentState as GameState).TransitionComplete();
+        GameStateMachine.Instance.CurrentState.TransitionComplete();
         this.UI.UIAdjustmentsAllowed = true;
         this.SecondaryUIEnabled = true;
         this.UI.Modal = ModalMode.Blocked;

@@ -57,14 +57,14 @@ public class HelpDialog : MonoBehaviour
                 {
                     case "Seperator":
                         yOffset -= 10;
-                        var sep = GameObject.Instantiate(LoadingPanelSeperatorPrefab) as GameObject;
+                        var sep = GameObject.Instantiate(LoadingPanelSeperatorPrefab);
 
                         sep.transform.parent = Content.transform;
                         sep.transform.localPosition = new Vector3(127, yOffset, -5);
                         yOffset -= 10;
                         break;
                     case "Text":
-                        var panel = GameObject.Instantiate(LoadingPanelEntryPrefab) as LoadingPanelEntry;
+                        var panel = GameObject.Instantiate(LoadingPanelEntryPrefab);
 
                         panel.Text.text = item.Text;
                         panel.Text.Commit();
@@ -109,7 +109,7 @@ public class HelpDialog : MonoBehaviour
                         itemCount++;
                         break;
                     case "Symbol":
-                        var panel2 = GameObject.Instantiate(LoadingPanelEntryPrefab) as LoadingPanelEntry;
+                        var panel2 = GameObject.Instantiate(LoadingPanelEntryPrefab);
 
                         panel2.Text.text = GenerateSymbolText(item.Symbol, config);
                         panel2.Text.Commit();

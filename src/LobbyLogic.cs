@@ -1207,7 +1207,7 @@ public class LobbyLogic : MonoBehaviour
 		
 		//Transitin!
 		var prefab = Resources.Load("HighRollerTransition") as GameObject;
-		var hrTransition = Instantiate(prefab) as GameObject;
+		var hrTransition = Instantiate(prefab);
 		hrTransition.transform.parent = MapBG.transform.parent;
 		
 		//Alter by prefab config.

@@ -31,7 +31,7 @@ public class RemoteAssetManager {
 			Url = url,
 			Version = version,
 			Priority = priority
-		} as T;
+		};
 		PendingRequests.Add(url, request);
 		OutgoingQueue.Enqueue(request);
 		UnityRunner.Instance.QueueAction(ProcessQueue);

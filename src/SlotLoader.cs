@@ -90,12 +90,12 @@ public class SlotLoader : MonoBehaviour
 		LoadTarget target = (LoadTarget)GameObject.FindObjectOfType(typeof(LoadTarget));
 		Destroy(target.gameObject);
 		Destroy(gameObject);
-        GameLogic logic = ((GameObject)Instantiate(instantiateTarget)).GetComponentInChildren<GameLogic>();
+        GameLogic logic = Instantiate(instantiateTarget).GetComponentInChildren<GameLogic>();
 
         logic.DoubleOrNothingPrefab = this.DoubleOrNothingPrefab;
         logic.ReelPrefab = this.ReelPrefab;
 
-        var help = (HelpDialog)Instantiate(HelpPrefab);
+        var help = Instantiate(HelpPrefab);
         logic.HelpDialog = help;
         bool hasSeenHelp = UserManager.Instance.User.HasViewedHelpForMachine(target.MachineName);
 		bool seenTournamentIntroDialogFlag = UserManager.Instance.User.HasFlag("SeenTournamentIntroDialog"); 

@@ -484,7 +484,7 @@ public class UILogic : MonoBehaviour {
 	}
 
 	public void ShowBoardWin(double value, float time, bool delta, bool scrolling, bool bigwinmode) {
-		tk2dTextMesh boardWinInstance = (tk2dTextMesh)GameObject.Instantiate(BoardWinDisplay);
+		tk2dTextMesh boardWinInstance = GameObject.Instantiate(BoardWinDisplay);
 		boardWinInstance.transform.position = BoardWinDisplay.transform.position;
 		boardWinInstance.gameObject.SetActive(false);
 
@@ -580,7 +580,7 @@ public class UILogic : MonoBehaviour {
 	}
 
 	public void ShowBoardText(string text, float time) {
-		tk2dTextMesh boardWinInstance = (tk2dTextMesh)Instantiate(BoardWinDisplay);
+		tk2dTextMesh boardWinInstance = Instantiate(BoardWinDisplay);
 		boardWinInstance.transform.position = BoardWinDisplay.transform.position;
 		
 		BoardWinDisplay.transform.localPosition = new Vector3(0f, 280f, 0f);
