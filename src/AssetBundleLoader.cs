@@ -69,8 +69,7 @@ public class AssetBundleLoader {
 				if(m_WWW.error.Contains("CRC"))
 				{
 					string[] parts = m_WWW.error.Split(new []{' '});
-					UInt32 crc2 = 0;
-					crc2 = Convert.ToUInt32(parts[5].Replace(".", string.Empty), 16);
+					UInt32 crc2 = Convert.ToUInt32(parts[5].Replace(".", string.Empty), 16);
 					UnityEngine.Debug.Log("NEW CRC2 IS " + crc2);
 					m_WWW.Dispose();
 					m_WWW = WWW.LoadFromCacheOrDownload(url, version, crc2);
@@ -91,8 +90,7 @@ public class AssetBundleLoader {
 				{
 					UnityEngine.Debug.LogError("[HTTP FAIL] CRC CHECK " + url + m_WWW.error);
 					string[] parts = m_WWW.error.Split(new []{' '});
-					UInt32 crc = 0;
-					crc = Convert.ToUInt32(parts[5].Replace(".", string.Empty), 16);
+					UInt32 crc = Convert.ToUInt32(parts[5].Replace(".", string.Empty), 16);
 
 					m_WWW.Dispose();
 

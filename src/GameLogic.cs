@@ -158,13 +158,11 @@ public class GameLogic : MonoBehaviour {
                     this.UI.ActivateUI();
                     this.OnGotoLobby(this, EventArgs.Empty);
                 }
-                return;
             };
             this.AchievementDialog.RulesButton.OnClick += () => {
                 this.helpReturnsToGame = false;
                 this.HelpDialog.gameObject.SetActive(true);
                 this.AchievementDialog.gameObject.SetActive(false);
-                return;
             };
             this.AchievementDialog.PlayButton.OnClick += PlayButton_OnClick;
             this.AchievementDialog.OnInfoClick += AchievementInfo_OnClick;

@@ -784,8 +784,7 @@ public class LobbyLogic : MonoBehaviour
 		{
 			tk2dUIItem btn = LastButtonInstance = (tk2dUIItem)Instantiate(LastLobbyButton, Vector3.zero, Quaternion.identity);
 			btn.transform.parent = MapContent.transform;
-			int magicnumber = 175;
-			btn.transform.localPosition = new Vector3(magicnumber, 0, 0);
+			btn.transform.localPosition = new Vector3(175, 0, 0);
 			btn.OnClick += LastLobbyButton_OnClick;
 		}
 
@@ -1391,7 +1390,7 @@ public class LobbyLogic : MonoBehaviour
 		LoadingLobby = true;
 
 		UserManager.Instance.User.CurrentLobby = lobbyIndex;
-		var operation = Application.LoadLevelAsync("Lobby1");
+		Application.LoadLevelAsync("Lobby1");
 	}
 
 	private void ShowLoadingBar(bool isLoadingNextLobby)

@@ -954,7 +954,6 @@ public class UILogic : MonoBehaviour {
 	}
 
 	public void SpinExp(int count) {
-		var targetPosition = new Vector3(-60f, 60f, 0f);
 		StartCoroutine(DelayedDooberSpray (count));
 	}
 	
