@@ -50,8 +50,8 @@ public class HelpDialog : MonoBehaviour
 
                 var rows = 1;
                 var rowNum = 1;
-                var f = 1f;
-                var g = 0f;
+                var clipHeight = 1f;
+                var clipY = 0f;
 
                 switch (item.Type)
                 {
@@ -79,8 +79,8 @@ public class HelpDialog : MonoBehaviour
                             rowNum = Convert.ToInt32(split[1]);
                             rows = Convert.ToInt32(split[2]);
 
-                            f = (1f / rows);
-                            g = 1 - (f * rowNum);
+                            clipHeight = (1f / rows);
+                            clipY = 1 - (clipHeight * rowNum);
 
                             panel.Sprite.SetSprite(spriteSource, img);
 
@@ -91,12 +91,12 @@ public class HelpDialog : MonoBehaviour
                             panel.Sprite.SetSprite(spriteSource, img);
                         }
 
-                        panel.Sprite.ClipRect = new Rect(0, g, 1, 1 * f);
+                        panel.Sprite.ClipRect = new Rect(0, clipY, 1, 1 * clipHeight);
                         float scale = 7.5000005f / panel.Sprite.GetBounds().size.x;
 
-                        if (panel.Sprite.GetBounds().size.y * f > panel.Sprite.GetBounds().size.x)
+                        if (panel.Sprite.GetBounds().size.y * clipHeight > panel.Sprite.GetBounds().size.x)
                         {
-                            scale = 7.5000005f / (panel.Sprite.GetBounds().size.y * f);
+                            scale = 7.5000005f / (panel.Sprite.GetBounds().size.y * clipHeight);
                         }
 
                         panel.Sprite.scale = new Vector3(scale, scale, scale);
@@ -124,8 +124,8 @@ public class HelpDialog : MonoBehaviour
                             rowNum = Convert.ToInt32(split[1]);
                             rows = Convert.ToInt32(split[2]);
 
-                            f = (1f / rows);
-                            g = 1 - (f * rowNum);
+                            clipHeight = (1f / rows);
+                            clipY = 1 - (clipHeight * rowNum);
 
                             panel2.Sprite.SetSprite(spriteSource, img);
 
@@ -136,12 +136,12 @@ public class HelpDialog : MonoBehaviour
                             panel2.Sprite.SetSprite(spriteSource, img);
                         }
 
-                        panel2.Sprite.ClipRect = new Rect(0, g, 1, 1 * f);
+                        panel2.Sprite.ClipRect = new Rect(0, clipY, 1, 1 * clipHeight);
                         scale = 7.5000005f / panel2.Sprite.GetBounds().size.x;
 
-                        if (panel2.Sprite.GetBounds().size.y * f > panel2.Sprite.GetBounds().size.x)
+                        if (panel2.Sprite.GetBounds().size.y * clipHeight > panel2.Sprite.GetBounds().size.x)
                         {
-                            scale = 7.5000005f / (panel2.Sprite.GetBounds().size.y * f);
+                            scale = 7.5000005f / (panel2.Sprite.GetBounds().size.y * clipHeight);
                         }
 
                         panel2.Sprite.scale = new Vector3(scale, scale, scale);

@@ -60,9 +60,9 @@ public class PersistedLogicManager : MonoBehaviour
 					}
 
                     var userName = NameGenerator.GenerateName();
-                    var jackpotName = string.Format("{0:n0}", entry.JackpotValue);
+                    var jackpotValue = string.Format("{0:n0}", entry.JackpotValue);
 
-                    UI.ShowProgressiveToaster(new ToasterConfig{Title = string.Format("{0} just won the {1}: {2}!", userName, jpName, jackpotName) });
+                    UI.ShowProgressiveToaster(new ToasterConfig{Title = string.Format("{0} just won the {1}: {2}!", userName, jpName, jackpotValue) });
                     numToasts++;
                     if (numToasts >= 2 && FirstToasterUpdate)
                     {

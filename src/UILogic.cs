@@ -450,9 +450,9 @@ public class UILogic : MonoBehaviour {
 		double amount = UserManager.Instance.User.BetAmount;	
 		
 		double diff = (value - Credits);
-		double num = diff / amount;
+		double time = diff / amount;
 		
-		if (num > 10) {
+		if (time > 10) {
 			amount = diff / 10f;
 		}
 		
