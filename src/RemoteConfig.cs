@@ -70,7 +70,7 @@ public class RemoteConfig
 		if(string.IsNullOrEmpty(remoteFile.error)) {
 			Dictionary<string, object> deserializedObject = Json.Deserialize(remoteFile.text) as Dictionary<string, object>; 
 			if(deserializedObject != null)
-				File.WriteAllBytes(Application.persistentDataPath + "/Config.txt", remoteFile.bytes);
+				File.WriteAllBytes(Application.persistentDataPath + "/" + CONFIG_NAME, remoteFile.bytes);
 			
 			return deserializedObject;
 		} else {
@@ -92,8 +92,8 @@ public class RemoteConfig
 	/// Loads the deserialized config object from disk.
 	/// </summary>
 	public Dictionary<string, object> LoadDeserializedConfigObjectFromDisk() {
-		if(File.Exists(Application.persistentDataPath + "/Config.txt")) {
-			string onDiskText = File.ReadAllText(Application.persistentDataPath + "/Config.txt");
+		if(File.Exists(Application.persistentDataPath + "/" + CONFIG_NAME)) {
+			string onDiskText = File.ReadAllText(Application.persistentDataPath + "/" + CONFIG_NAME);
 			Dictionary<string, object> onDiskConfigObject = Json.Deserialize(onDiskText) as Dictionary<string, object>;
 			
 			return onDiskConfigObject;
